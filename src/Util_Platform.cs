@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Util_Platform : MonoBehaviour
+{
+	public static bool IsMusicPlaying()
+	{
+		return false;
+	}
+}
