@@ -177,7 +177,7 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 
 				tileDataArray[i + j] = new MahjongTile.TileData(
 					m_boardData.m_layoutData.m_boardPos[((i + j) * 3) + 0], m_boardData.m_layoutData.m_boardPos[((i + j) * 3) + 1], m_boardData.m_layoutData.m_boardPos[((i + j) * 3) + 2],
-					nTileType);
+					nTileType, false);
 				mjtTile.Create(this, tileDataArray[i + j]);
 			}
 		}
@@ -199,7 +199,7 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 		{
 			MahjongTile mjtTile = (MahjongTile)Instantiate(ResourceManager.GetInstance().m_mahjongTile);
 			GameUtil.TransformSetParent(gameObject.transform, mjtTile.gameObject.transform);
-			mjtTile.Create(this, m_boardData.m_tileDataArray[i]);
+			mjtTile.CreateFromFile(this, m_boardData.m_tileDataArray[i]);
 
 			if (m_boardData.m_tileDataArray[i].m_bDead == false)
 				m_lstTiles.Add(mjtTile);
