@@ -32,18 +32,14 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name; }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Scene.Clone(original); }
-		public static Object Instantiate(Object original) { return Scene.Clone(original); }
 
 		// acts at the end of the frame, after t seconds
 		public static void Destroy(Object obj, float t = 0f) { Scene.QueueDestroy(obj, t); }
-
-		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 	}
 
 	public sealed class GameObject : Object
@@ -52,7 +48,6 @@ namespace UnityEngine
 		internal bool m_bActiveSelf = true;
 		Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 
 		internal GameObject(string name, bool bRoot)
@@ -165,11 +160,9 @@ namespace UnityEngine
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
 	}
 
@@ -487,8 +480,7 @@ namespace UnityEngine
 		//
 		internal static Object Clone(Object original)
 		{
-			GameObject root = original is Component oc ? oc.gameObject : original as GameObject;
-			if (root == null) return original.ShallowCopy();
+			GameObject root = original is Component oc ? oc.gameObject : (GameObject)original;
 
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<Component> lstSource = new List<Component>();

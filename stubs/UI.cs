@@ -3,7 +3,6 @@
 // it draws nothing and takes no input of its own (the host calls the pointer handlers).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -81,7 +80,6 @@ namespace UnityEngine.Events
 		List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-		public void RemoveAllListeners() { m_calls.Clear(); }
 		public void Invoke(T0 arg0)
 		{
 			InvokePersistent(arg0, true);
