@@ -65,7 +65,14 @@ public class Commands
 			return path + " is not a button or toggle\n";
 		if (!control.interactable)
 			return path + " is not interactable\n";
-		((IPointerClickHandler)control).OnPointerClick(new PointerEventData(EventSystem.current));
+		// 이벤트 시스템이 탭을 전하듯: 누름, 뗌, 클릭
+		PointerEventData data = new PointerEventData(EventSystem.current);
+		foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>())
+			handler.OnPointerDown(data);
+		foreach (IPointerUpHandler handler in target.GetComponents<IPointerUpHandler>())
+			handler.OnPointerUp(data);
+		foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
+			handler.OnPointerClick(data);
 		Engine.RunFrame(FrameTime);
 		return "";
 	}
@@ -115,6 +122,10 @@ public class Commands
 		IBaseForm top = FormManager.GetInstance().GetTopForm();
 		if (top == null)
 			return "no form yet\n";
+		// 폼이 움직이는 동안 PostMask 가 터치를 막는다
+		foreach (Transform t in Descendants(((MonoBehaviour)top).transform))
+			if (Name(t) == "PostMask" && t.gameObject.activeInHierarchy)
+				return Name(((MonoBehaviour)top).transform) + " is blocked by its PostMask while it animates\n";
 		List<GameObject> found = new List<GameObject>();
 		List<GameObject> active = new List<GameObject>();
 		List<GameObject> shown = new List<GameObject>();
@@ -228,8 +239,44 @@ public class Commands
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} color {1:0.00} {2:0.00} {3:0.00} {4:0.00} at {5:0} {6:0}\n",
 					renderer.sprite != null ? renderer.sprite.name : "-", c.r, c.g, c.b, c.a, pos.x / unit.x, pos.y / unit.y));
 			}
+			if (board.m_lstTiles.Count > 0)
+				sb.Append("tile art: " + Art(board.m_lstTiles[0].GetComponent<SpriteRenderer>().sprite.texture) + "\n");
 		}
+		if (gameForm != null)
+			ShowGameParts(sb, gameForm);
 		return sb.ToString();
+	}
+
+	// 게임 폼의 게이지, 배경과 소리
+	static void ShowGameParts(StringBuilder sb, GameForm gameForm)
+	{
+		StarGageControl gage = gameForm.GetComponentInChildren<StarGageControl>();
+		if (gage != null)
+		{
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "gauge: fill {0:0.00}, stars lit:", gage.m_sliderScore.fillAmount));
+			for (int i = 0; i < gage.m_imgStars.Length; i++)
+				if (gage.m_imgStars[i].sprite == gage.m_starSprite[1])
+					sb.Append(" " + Name(gage.m_imgStars[i].transform));
+			sb.Append("\n");
+		}
+		BackgroundManager background = gameForm.GetComponentInChildren<BackgroundManager>();
+		if (background != null)
+		{
+			sb.Append("background:");
+			foreach (SpriteRenderer renderer in background.GetComponentsInChildren<SpriteRenderer>())
+				sb.Append(string.Format(CultureInfo.InvariantCulture, " {0} {1} alpha {2:0.00};", Name(renderer.transform), Art(renderer.sprite), renderer.color.a));
+			sb.Append("\n");
+		}
+		sb.Append("sounds:\n");
+		foreach (AudioSource source in SoundManager.GetInstance().GetComponentsInChildren<AudioSource>(true))
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} {1} volume {2:0.00}\n", Art(source.clip),
+				source.isPlaying ? "playing" : source.isPaused ? "paused" : "stopped", source.volume));
+	}
+
+	// 경로를 뺀 이름
+	static string Art(UnityEngine.Object asset)
+	{
+		return asset == null ? "-" : asset.name.Substring(asset.name.LastIndexOf('/') + 1);
 	}
 
 	// 켜져 있고 화면(캔버스, 가운데가 원점) 안에 있는 것

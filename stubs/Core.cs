@@ -92,6 +92,14 @@ namespace UnityEngine
 			return null;
 		}
 
+		public T[] GetComponents<T>()
+		{
+			List<T> result = new List<T>();
+			foreach (Component c in m_components)
+				if (c is T t) result.Add(t);
+			return result.ToArray();
+		}
+
 		public T GetComponentInChildren<T>(bool includeInactive = false)
 		{
 			T[] arr = GetComponentsInChildren<T>(includeInactive);

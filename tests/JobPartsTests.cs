@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -21,12 +22,6 @@ public static class Parts
 	public static string TileArt()
 	{
 		return FormManager.GetInstance().GetComponentInChildren<MahjongTile>().GetComponent<SpriteRenderer>().sprite.texture.name;
-	}
-
-	// The background shown (0) and the one fading in (1).
-	public static SpriteRenderer Background(int nChild)
-	{
-		return FormManager.GetInstance().GetComponentInChildren<BackgroundManager>().transform.GetChild(nChild).GetComponent<SpriteRenderer>();
 	}
 
 	// What the action writes to the console (the stand-in's OpenURL writes there).
@@ -71,16 +66,12 @@ public class JobPartsTests
 	public void Job23_Backgrounds_ShownAndCrossFadedOnChange()
 	{
 		Commands c = Jobs.NewGame();
-		SpriteRenderer current = Parts.Background(0), next = Parts.Background(1);
-		Assert.StartsWith("Images/Backgrounds/bg", current.sprite.name);
-		int nOther = int.Parse(current.sprite.name.Substring(21)) % GameOption.BackgroundCount + 1;
+		Match shown = Regex.Match(c.Run("show"), @"background: Current bg(\d+) alpha 1.00;");
+		int nOther = int.Parse(shown.Groups[1].Value) % GameOption.BackgroundCount + 1;
 		c.Do("click Menu", "wait 1", "click Options", "wait 2", "click Background" + nOther, "wait 0.7");
-		Assert.Equal("Images/Backgrounds/bg" + nOther, next.sprite.name);
-		Assert.InRange(next.color.a, 0.2f, 0.8f);
-		Assert.InRange(current.color.a, 0.2f, 0.8f);
+		Assert.Matches(@"background: Current bg\d+ alpha 0\.[2-7]\d; Next bg" + nOther + @" alpha 0\.[2-7]\d;", c.Run("show"));
 		c.Do("wait 1");
-		Assert.Equal("Images/Backgrounds/bg" + nOther, current.sprite.name);
-		Assert.Equal(1f, current.color.a);
+		Assert.Contains("background: Current bg" + nOther + " alpha 1.00;", c.Run("show"));
 	}
 
 	[Fact]
