@@ -129,7 +129,7 @@ public class GameMediator : IMsgAble, IUpdateAble
         {
             m_owner.GameUpdateCommon(fDTime);
 
-            if (MahjongTile.m_lstDeadTile.Count > 0 || m_owner.gameBoard.boardData.undoCount > 0)
+            if (m_owner.gameBoard.m_lstDeadTiles.Count > 0 || m_owner.gameBoard.boardData.undoCount > 0)
             {
                 if (FormManager.GetInstance().GetTopForm() == m_owner.m_gameForm)
                     m_owner.m_gameBoard.ScoreUpdate(fDTime);

@@ -226,15 +226,22 @@ public class JobGameTests
 	public void Job11_Shuffle_SamePlacesOtherTilesAndCostsGauge()
 	{
 		Commands c = Jobs.NewGame();
+		Assert.True(c.MatchPair());	// the clock runs from the first match
 		List<ShownTile> before = c.Tiles();
-		c.Do("click Control", "wait 1", "click Shuffle", "wait 0.5");
+		c.Do("click Control", "wait 1");
+		float fGauge = Jobs.Gauge();
+		c.Do("click Shuffle", "wait 0.5");
 		Assert.Contains(c.Tiles(), t => !before.Any(b => b.X == t.X && b.Y == t.Y));	// moving
 		c.Do("wait 3");
 		List<ShownTile> after = c.Tiles();
 		Assert.Equal(before.Count, after.Count);
 		Assert.All(after, t => Assert.Contains(before, b => System.Math.Abs(b.X - t.X) <= 1 && System.Math.Abs(b.Y - t.Y) <= 1));
 		Assert.Contains(after, t => !before.Any(b => b.Type == t.Type && b.X == t.X && b.Y == t.Y));
-		Assert.Equal(0.8f, Jobs.Gauge(), 3);
+		Assert.InRange(fGauge - Jobs.Gauge(), 0.2f, 0.25f);	// the penalty, then the drain
+		c.Do("click Control", "wait 1");	// the menu closes: the time shows again
+		string time = c.Text("Time");
+		c.Do("wait 2");
+		Assert.NotEqual(time, c.Text("Time"));	// the clock runs on after the shuffle
 	}
 
 	[Fact]
@@ -285,8 +292,12 @@ public class JobGameTests
 	[Fact]
 	public void Job15_NoMoreMoves_PopupOrAutoReshuffle()
 	{
+		Commands c = TestScene.Start();	// the last level has pictures on two pairs: play can get stuck
+		c.Do("click SelectLevel", "wait 2", "click StageListItem#2", "wait 2", "click LevelListItem#1", "wait 6");
+		Assert.Contains(c.Tiles().GroupBy(t => t.Type), g => g.Count() == 4);
+
 		TestScene.Reset();
-		Commands c = Jobs.Continue(0, 0, BoardN);
+		c = Jobs.Continue(0, 0, BoardN);
 		c.Touch(c.Tiles().Nth(1, 0));
 		c.Touch(c.Tiles().Nth(1, 1));
 		c.Do("wait 3");
