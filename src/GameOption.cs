@@ -182,7 +182,6 @@ public class GameOption
 
     public LanguageType languageType
     {
-        get { return m_saveData.m_languageType; }
         set { m_saveData.m_languageType = value; SaveToFile(); }
     }
 
@@ -207,19 +206,16 @@ public class GameOption
     public BoardInAnimationType boardInAnimationType
     {
         get { return m_saveData.m_boardInAnimationType; }
-        set { m_saveData.m_boardInAnimationType = value; SaveToFile(); }
     }
 
     public BoardOutAnimationType boardOutAnimationType
     {
         get { return m_saveData.m_boardOutAnimationType; }
-        set { m_saveData.m_boardOutAnimationType = value; SaveToFile(); }
     }
 
     public BoardShuffleAnimationType boardShuffleAnimationType
     {
         get { return m_saveData.m_boardShuffleAnimationType; }
-        set { m_saveData.m_boardShuffleAnimationType = value; SaveToFile(); }
     }
 
     public int randomBackgroundIndex

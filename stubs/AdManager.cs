@@ -1,7 +1,7 @@
 /*
  * Stand-in for the ad service, not the real thing: it shows no ads. The banner and interstitial
- * calls do nothing, and bannerHeight is the height the popups keep free at the bottom for the
- * banner (they move their contents up by half of it).
+ * calls do nothing, and bannerHeight is 0: OptionPopup and StageListPopup keep the whole of it
+ * free for the banner below their main group (its bottom offset), and there is no banner.
  */
 public class AdManager
 {
@@ -28,6 +28,6 @@ public class AdManager
 
     public float bannerHeight
     {
-        get { return 68.0f; }
+        get { return 0.0f; }
     }
 }

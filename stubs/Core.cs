@@ -114,16 +114,6 @@ namespace UnityEngine
 				Gather(child.m_gameObject, includeInactive, result);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				T c = t.m_gameObject.activeInHierarchy ? t.m_gameObject.GetComponent<T>() : default(T);
-				if (c != null) return c;
-			}
-			return default(T);
-		}
-
 		public void SendMessage(string methodName) { Scene.SendMessage(this, methodName, null, false); }
 		public void SendMessage(string methodName, object value) { Scene.SendMessage(this, methodName, value, true); }
 
@@ -162,14 +152,13 @@ namespace UnityEngine
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
 	{
 		[SerializeField] bool m_Enabled = true;
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool enabled { get { return m_Enabled; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -190,7 +179,7 @@ namespace UnityEngine
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
-		public Transform parent { get { return m_parent; } set { SetParent(value); } }
+		public Transform parent { get { return m_parent; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
 

@@ -192,9 +192,7 @@ public class iTween
 	Vector3 Target(Vector3 v)
 	{
 		if (m_kind == Kind.Scale && m_args.Contains("scale")) v = (Vector3)m_args["scale"];
-		if (m_args.Contains("x")) v.x = Convert.ToSingle(m_args["x"]);
 		if (m_args.Contains("y")) v.y = Convert.ToSingle(m_args["y"]);
-		if (m_args.Contains("z")) v.z = Convert.ToSingle(m_args["z"]);
 		return v;
 	}
 
