@@ -13,7 +13,7 @@ using Xunit;
 
 public class ShownTile
 {
-	public string Type;
+	public string Type, Sprite;
 	public float R, G, X, Y;
 }
 
@@ -26,11 +26,11 @@ public static class Jobs
 			Assert.Equal("", c.Run(line));
 	}
 
-	// The tiles on the board as "show" prints them: type (sprite), colour and screen position.
+	// The tiles on the board as "show" prints them: type, sprite, colour and screen position.
 	public static List<ShownTile> Tiles(this Commands c)
 	{
 		return Regex.Matches(c.Run("show"), @"^  (\S+) color (\S+) (\S+) \S+ \S+ at (\S+) (\S+)$", RegexOptions.Multiline)
-			.Select(m => new ShownTile { Type = Kind(m.Groups[1].Value), R = F(m.Groups[2]), G = F(m.Groups[3]), X = F(m.Groups[4]), Y = F(m.Groups[5]) }).ToList();
+			.Select(m => new ShownTile { Type = Kind(m.Groups[1].Value), Sprite = m.Groups[1].Value, R = F(m.Groups[2]), G = F(m.Groups[3]), X = F(m.Groups[4]), Y = F(m.Groups[5]) }).ToList();
 	}
 
 	// Sprites 35-38 are the four seasons and 39-42 the four flowers: two types, not eight.

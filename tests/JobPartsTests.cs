@@ -101,6 +101,12 @@ public class JobPartsTests
 		Assert.Equal("0/3", c.Text("Levels#1"));
 	}
 
+	// (b - a) x (c - a): twice the signed area of the triangle a, b, c
+	static double Cross(Vector3 a, Vector3 b, Vector3 c)
+	{
+		return (double)(b.x - a.x) * (c.y - a.y) - (double)(b.y - a.y) * (c.x - a.x);
+	}
+
 	[Fact]
 	public void Job25_PrefabComponents()
 	{
@@ -113,6 +119,11 @@ public class JobPartsTests
 		Mesh mesh = polygon.GetComponent<MeshFilter>().mesh;
 		Assert.Equal((mesh.vertices.Length - 2) * 3, mesh.triangles.Length);
 		Assert.All(mesh.triangles, i => Assert.InRange(i, 0, mesh.vertices.Length - 1));
+		Vector3[] v = mesh.vertices;
+		int[] t = mesh.triangles;
+		double fOutline = Math.Abs(Enumerable.Range(1, v.Length - 2).Sum(i => Cross(v[0], v[i], v[i + 1])));	// shoelace
+		double fTriangles = Enumerable.Range(0, t.Length / 3).Sum(k => Math.Abs(Cross(v[t[3 * k]], v[t[3 * k + 1]], v[t[3 * k + 2]])));
+		Assert.Equal(fOutline, fTriangles, 5);	// they cover the outline once, none outside it
 		Assert.Same(polygon.m_mat, polygon.GetComponent<MeshRenderer>().material);
 
 		// ColorBackup, GameUtil.RecoverOriginColor and GameObjectAlphaChanger on a small panel

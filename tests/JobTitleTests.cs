@@ -63,11 +63,12 @@ public class JobTitleTests
 		Assert.InRange(TimeSpan.Parse("00:" + c.Text("Time")) - time, TimeSpan.Zero, TimeSpan.FromSeconds(5));
 	}
 
-	// Types, shading (green: a pick tints red and blue only) and places from the board's corner.
+	// Pictures (each season and flower its own), shading (green: a pick tints red and blue only) and
+	// places from the board's corner.
 	static string Shape(List<ShownTile> tiles)
 	{
 		float x = tiles.Min(t => t.X), y = tiles.Min(t => t.Y);
-		return string.Join(",", tiles.Select(t => t.Type + " " + t.G + " " + (t.X - x) + " " + (t.Y - y)).OrderBy(s => s));
+		return string.Join(",", tiles.Select(t => t.Sprite + " " + t.G + " " + (t.X - x) + " " + (t.Y - y)).OrderBy(s => s));
 	}
 
 	// The level list entry showing the level number, as a control name for "click".

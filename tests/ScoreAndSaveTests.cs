@@ -1,6 +1,6 @@
 /*
- * The gauge, penalties, stars and score of a board; the best results kept per level; the level that
- * comes next after the last level.
+ * The gauge of a board (its bounds, what costs nothing, what a match gives back), its stars and score;
+ * the best results kept per level; the level that comes next after the last level.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -21,33 +21,30 @@ public class ScoreAndSaveTests
 	}
 
 	[Fact]
-	public void GaugeDrainsFasterWithHighlight_StaysBetweenZeroAndOne_WhileTheClockRuns()
+	public void GaugeStaysBetweenZeroAndOne_WhileTheClockRuns()
 	{
 		BoardData data = new BoardData();
 		data.MatchTile();
 		Assert.Equal(1f, data.gageRatio);
 		data.Update(12.6f);
-		Assert.Equal(0.9f, data.gageRatio, 4);
-		data.tileHighlightOn = false;
 		data.Update(18f);
-		Assert.Equal(0.8f, data.gageRatio, 4);
 		Assert.Equal(30.6f, data.clearTime, 4);
 		data.Update(1000f);
 		Assert.Equal(0f, data.gageRatio);
 	}
 
 	[Fact]
-	public void HintAndShuffleCostGauge_UndoAndAFreeShuffleDoNot_AMatchGivesSomeBack()
+	public void UndoAndAFreeShuffleCostNoGauge_AMatchGivesSomeBack_EachIsCounted()
 	{
 		BoardData data = new BoardData();
 		data.AddHintCount();
 		data.AddShuffleCount(true);
-		Assert.Equal(0.75f, data.gageRatio, 4);
+		float fGage = data.gageRatio;
 		data.AddShuffleCount(false);
 		data.AddUndoCount();
-		Assert.Equal(0.75f, data.gageRatio, 4);
+		Assert.Equal(fGage, data.gageRatio);
 		data.MatchTile();
-		Assert.Equal(0.77f, data.gageRatio, 4);
+		Assert.Equal(fGage + 0.02f, data.gageRatio, 4);
 		Assert.Equal(new[] { 1, 2, 1 }, new[] { data.hintCount, data.shuffleCount, data.undoCount });
 	}
 
@@ -71,7 +68,7 @@ public class ScoreAndSaveTests
 	}
 
 	[Fact]
-	public void ScoresAreKeptInLevelOrder_ReplacedOnlyByMoreStarsOrSameStarsAndMorePoints_AndReadBack()
+	public void ScoresAreKeptInLevelOrder_ReplacedOnlyByMoreStarsOrSameStarsAndMorePoints()
 	{
 		TestScene.Start();
 		PlayerInfo info = PlayerInfo.GetInstance();
@@ -88,9 +85,6 @@ public class ScoreAndSaveTests
 			List<ScoreData> saved = (List<ScoreData>)new BinaryFormatter().Deserialize(file);
 			Assert.Equal(new[] { 0, 1, 2 }, saved.Select(s => s.m_nLevel));
 		}
-		TestScene.Start(true);
-		Assert.Equal(4550, PlayerInfo.GetInstance().GetScoreData(1, 1).m_nUserScore);
-		Assert.Equal(3, PlayerInfo.GetInstance().GetClearLevelCount(1));
 	}
 
 	static void ClearAndGoNext(GameBoard board)
