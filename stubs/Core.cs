@@ -115,8 +115,7 @@ namespace UnityEngine
 		static void Gather<T>(GameObject go, bool includeInactive, List<T> result)
 		{
 			if (!includeInactive && !go.activeInHierarchy) return;
-			foreach (Component c in go.m_components)
-				if (c is T t) result.Add(t);
+			result.AddRange(go.GetComponents<T>());
 			foreach (Transform child in go.m_transform.m_children)
 				Gather(child.m_gameObject, includeInactive, result);
 		}
