@@ -163,8 +163,6 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		[SerializeField] bool m_Enabled = true;
-		public bool enabled { get { return m_Enabled; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -286,7 +284,7 @@ namespace UnityEngine
 
 		static bool IsRunning(MonoBehaviour b)
 		{
-			return !b.m_bDestroyed && b.enabled && b.m_gameObject.activeInHierarchy;
+			return !b.m_bDestroyed && b.m_gameObject.activeInHierarchy;
 		}
 
 		// OnApplicationPause(bool) to every behaviour of active objects

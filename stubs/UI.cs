@@ -92,7 +92,7 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
+		public virtual bool IsActive() { return gameObject.activeInHierarchy; }
 	}
 
 	public class EventSystem : UIBehaviour
