@@ -239,15 +239,19 @@ public class Commands
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} color {1:0.00} {2:0.00} {3:0.00} {4:0.00} at {5:0} {6:0}\n",
 					renderer.sprite != null ? renderer.sprite.name : "-", c.r, c.g, c.b, c.a, pos.x / unit.x, pos.y / unit.y));
 			}
-			if (board.m_lstTiles.Count > 0)
+			if (board.m_lstTiles.Count > 0 && board.m_lstTiles[0].GetComponent<SpriteRenderer>().sprite != null)
 				sb.Append("tile art: " + Art(board.m_lstTiles[0].GetComponent<SpriteRenderer>().sprite.texture) + "\n");
 		}
 		if (gameForm != null)
 			ShowGameParts(sb, gameForm);
+		sb.Append("sounds:\n");
+		foreach (AudioSource source in SoundManager.GetInstance().GetComponentsInChildren<AudioSource>(true))
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} {1} volume {2:0.00}\n", Art(source.clip),
+				source.isPlaying ? "playing" : source.isPaused ? "paused" : "stopped", source.volume));
 		return sb.ToString();
 	}
 
-	// 게임 폼의 게이지, 배경과 소리
+	// 게임 폼의 게이지와 배경
 	static void ShowGameParts(StringBuilder sb, GameForm gameForm)
 	{
 		StarGageControl gage = gameForm.GetComponentInChildren<StarGageControl>();
@@ -267,10 +271,6 @@ public class Commands
 				sb.Append(string.Format(CultureInfo.InvariantCulture, " {0} {1} alpha {2:0.00};", Name(renderer.transform), Art(renderer.sprite), renderer.color.a));
 			sb.Append("\n");
 		}
-		sb.Append("sounds:\n");
-		foreach (AudioSource source in SoundManager.GetInstance().GetComponentsInChildren<AudioSource>(true))
-			sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} {1} volume {2:0.00}\n", Art(source.clip),
-				source.isPlaying ? "playing" : source.isPaused ? "paused" : "stopped", source.volume));
 	}
 
 	// 경로를 뺀 이름
