@@ -71,8 +71,8 @@ public class GameCamera : IUpdateAble, IMsgAble
             if (bForce || Mathf.Abs(m_fTargetScale - fTargetScale) > 0.02f)
             {
                 m_fTargetScale = fTargetScale;
-                m_vTargetPosition.Set(-v.x * fTargetScale, -v.y * fTargetScale, m_gameBoard.transform.localPosition.z);
             }
+            m_vTargetPosition.Set(-v.x * m_fTargetScale, -v.y * m_fTargetScale, m_gameBoard.transform.localPosition.z);
         }
     }
     public void SetTargetTransform(bool bLerp, bool bForce = false)

@@ -969,10 +969,8 @@ public class GameMediator : IMsgAble, IUpdateAble
         GameUtil.RandomInit();        
 
         BinaryFormatter binFormat = new BinaryFormatter();
-        FileStream fStream = File.Open(GameUtil.GetSaveFileNameWithPath(SaveFileName), FileMode.Open);
-
-        m_gameBoard.CreateBoardFromSaveFile(binFormat, fStream);
-        fStream.Close();
+        using (FileStream fStream = File.Open(GameUtil.GetSaveFileNameWithPath(SaveFileName), FileMode.Open))
+            m_gameBoard.CreateBoardFromSaveFile(binFormat, fStream);
         
         return true;
     }
@@ -982,10 +980,8 @@ public class GameMediator : IMsgAble, IUpdateAble
         string name = GameUtil.GetSaveFileNameWithPath(SaveFileNameTmp);
 
         BinaryFormatter binFormat = new BinaryFormatter();
-        FileStream fStream = File.Create(name);
-
-        m_gameBoard.SaveToFile(binFormat, fStream);
-        fStream.Close();
+        using (FileStream fStream = File.Create(name))
+            m_gameBoard.SaveToFile(binFormat, fStream);
         
         RemoveSaveFile();
         File.Move(name, GameUtil.GetSaveFileNameWithPath(SaveFileName));

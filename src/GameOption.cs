@@ -89,9 +89,8 @@ public class GameOption
         if (File.Exists(url))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(url, FileMode.Open);
-            m_saveData = (GameOption.SaveData)(bf.Deserialize(file));
-            file.Close();
+            using (FileStream file = File.Open(url, FileMode.Open))
+                m_saveData = (GameOption.SaveData)(bf.Deserialize(file));
 
             return true;
         }
@@ -102,9 +101,8 @@ public class GameOption
     {
         // Written to a temporary file first, which then replaces the save file.
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(GameUtil.GetSaveFileNameWithPath(SaveFileNameTemp));
-        bf.Serialize(file, m_saveData);
-        file.Close();
+        using (FileStream file = File.Create(GameUtil.GetSaveFileNameWithPath(SaveFileNameTemp)))
+            bf.Serialize(file, m_saveData);
 
         File.Delete(GameUtil.GetSaveFileNameWithPath(SaveFileName));
         File.Move(GameUtil.GetSaveFileNameWithPath(SaveFileNameTemp), GameUtil.GetSaveFileNameWithPath(SaveFileName));

@@ -446,7 +446,7 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
                 && i == StageListPopup.GetInstance().playingLevelIndex;
             if(bPlayingLevel)
             {
-                m_nFocusLevelIndex = i;
+                m_nFocusLevelIndex = numItems;
             }
 
             LevelListItem itemControl = null;

@@ -47,7 +47,7 @@ public class ListItemRecycler
     }
 	public float GetItemHeight()
 	{
-        return m_lstAllItem[1].GetComponent<RectTransform>().rect.height;
+        return m_lstAllItem[0].GetComponent<RectTransform>().rect.height;
     }
     public void HideAllItems()
 	{

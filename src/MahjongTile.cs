@@ -1470,7 +1470,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 
 			if( m_sprHintTile != null )
 			{
-				Object.Destroy(m_sprHintTile);	m_sprHintTile = null;
+				Object.Destroy(m_sprHintTile.gameObject);	m_sprHintTile = null;
 			}
 		}
 		#endregion

@@ -242,6 +242,7 @@ public class OptionPopup : MonoBehaviour, IBaseForm, IMsgAble, IUpdateAble
                 {
                     m_owner.m_mainGroupRT.offsetMin = new Vector2(m_owner.m_mainGroupRT.offsetMin.x, m_owner.m_fMaxOffset);
                     m_bSpreadCompleted = true;
+                    m_nStep += 1;
                     if (m_bSpreadCompleted && m_bFadeCompleted)
                     {
                         m_owner.m_fsm.PopAndPushState(m_owner.m_stateNormal);

@@ -74,9 +74,8 @@ public class PlayerInfo : MonoBehaviour
                 if (File.Exists(url))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
-                    FileStream file = File.Open(url, FileMode.Open);
-                    m_lstScores[i] = (List<ScoreData>)bf.Deserialize(file);
-                    file.Close();
+                    using (FileStream file = File.Open(url, FileMode.Open))
+                        m_lstScores[i] = (List<ScoreData>)bf.Deserialize(file);
                 }
             }
         }
@@ -102,9 +101,8 @@ public class PlayerInfo : MonoBehaviour
 
             // Step 1 : 해당 카테고리의 임시 파일을 생성하여 저장한다.
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Create(tempUrl);
-            bf.Serialize(file, m_lstScores[nCategoryIndex]);
-            file.Close();
+            using (FileStream file = File.Create(tempUrl))
+                bf.Serialize(file, m_lstScores[nCategoryIndex]);
 
             // Step 2 : 정상이라면, 기존 파일을 지운다. 
             RemoveScoreDataSaveFile(nCategoryIndex);

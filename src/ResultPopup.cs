@@ -132,7 +132,7 @@ public class ResultPopup : MonoBehaviour, IBaseForm
                     }
                     #endregion
 
-                    float fTotalAnimationTime =  fstarAnimationDelay>0 ? fstarAnimationDelay + StarAnimationTime : 0;
+                    float fTotalAnimationTime =  m_owner.m_boardData.starCount>0 ? fstarAnimationDelay + StarAnimationTime : 0;
 
 
                     #region 점수 에니메이션 표시

@@ -117,9 +117,8 @@ public class SocialManager : MonoBehaviour
             {
                 // Deserialize 한다.
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(url, FileMode.Open);
-                m_saveData = (SocialManager.SaveData)(bf.Deserialize(file));
-                file.Close();
+                using (FileStream file = File.Open(url, FileMode.Open))
+                    m_saveData = (SocialManager.SaveData)(bf.Deserialize(file));
 
                 return true;
             }
@@ -133,9 +132,8 @@ public class SocialManager : MonoBehaviour
         {
             // 먼저 임시 파일로 저장
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Create(GameUtil.GetSaveFileNameWithPath(SaveFileNameTemp));
-            bf.Serialize(file, m_saveData);
-            file.Close();
+            using (FileStream file = File.Create(GameUtil.GetSaveFileNameWithPath(SaveFileNameTemp)))
+                bf.Serialize(file, m_saveData);
 
             // 기존 파일을 삭제하여 남은 공간을 확보하고 
             RemoveSaveFile();

@@ -142,7 +142,7 @@ public class BGMTintVolumeDeco : BGMVolumeDeco
 		m_fBaseFadeTime = m_fRemainFadeTime = fFadeTime;
 
 		m_fCurrentVolume = m_audioData.GetSourceList()[0].volume;
-		m_fTargetVolume = (m_fCurrentVolume / audioData.tintVolume) * fTintRatio;
+		m_fTargetVolume = (audioData.tintVolume > 0 ? m_fCurrentVolume / audioData.tintVolume : audioData.m_fAdjustVolumeRatio * GameOption.GetInstance().backgroundSoundRatio) * fTintRatio;
 		m_fTintRatio = fTintRatio;
 	}
 

@@ -230,6 +230,8 @@ public class StageListPopup : MonoBehaviour, IBaseForm, IMsgAble, IUpdateAble
 
                 case MsgID.GameMsg_BtnMsgBack:
                 case MsgID.System_OnKeyBack:
+                    GameDB.GetInstance().playingCategory = m_owner.m_nBackupCategory;
+                    GameDB.GetInstance().playingLevel = m_owner.m_nBackupLevel;
                     m_owner.m_fsm.PopAndPushState(m_owner.m_stateClose);
                     break;
             }

@@ -178,6 +178,7 @@ public class JobGameTests
 		c.Touch(t.Nth(1, 1));
 		c.Do("wait 2");
 		Assert.Equal(4, c.Tiles().Count);
+		Assert.True(c.Tiles().Nth(3, 0).X < t.Nth(3, 0).X - 5);	// the camera follows the board's centre
 		Assert.Equal("1", c.Text("Pairs"));
 		Assert.True(Jobs.Gauge() > fGauge);
 		using (FileStream file = File.OpenRead(Path.Combine(TestScene.SaveDir, "instantsavefile.dat")))

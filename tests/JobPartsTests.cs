@@ -60,6 +60,13 @@ public class JobPartsTests
 		Assert.False(game.isPlaying);
 		c.Do("resume");
 		Assert.True(game.isPlaying);
+
+		// the music tinted to silence and back comes back at its volume
+		SoundManager.GetInstance().SetBgmTintVolume(SoundIndex.GameMusic, 0f);
+		c.Do("wait 1.5");
+		SoundManager.GetInstance().SetBgmTintVolume(SoundIndex.GameMusic, 1f);
+		c.Do("wait 1.5");
+		Assert.Equal(1f, game.volume);
 	}
 
 	[Fact]

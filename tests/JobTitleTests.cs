@@ -101,7 +101,9 @@ public class JobTitleTests
 		c.Do("click UnPlayed", "wait 2");
 		Assert.Equal("", LevelItem(c, 2));
 		Assert.NotEqual("", LevelItem(c, 1));
-		c.Do("click Stages", "wait 2", "click StageListItem#2", "wait 2");
+		c.Do("click Stages", "wait 2", "click StageListItem#2", "wait 2", "click Stages", "wait 2", "click Back", "wait 2");
+		Assert.Equal(0, GameDB.GetInstance().playingCategory);	// back keeps the stage it opened with
+		c.Do("click SelectLevel", "wait 2", "click StageListItem#2", "wait 2");
 		c.Do("click " + LevelItem(c, 2), "wait 6");
 		Assert.IsType<GameForm>(TestScene.Top);
 		Assert.Equal(50, c.Tiles().Count);	// the second pyramid
