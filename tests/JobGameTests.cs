@@ -236,8 +236,9 @@ public class JobGameTests
 		c.Do("wait 3");
 		List<ShownTile> after = c.Tiles();
 		Assert.Equal(before.Count, after.Count);
-		Assert.All(after, t => Assert.Contains(before, b => System.Math.Abs(b.X - t.X) <= 1 && System.Math.Abs(b.Y - t.Y) <= 1));
-		Assert.Contains(after, t => !before.Any(b => b.Type == t.Type && b.X == t.X && b.Y == t.Y));
+		float dx = after.Average(t => t.X) - before.Average(b => b.X), dy = after.Average(t => t.Y) - before.Average(b => b.Y);	// the camera still follows the first match
+		Assert.All(after, t => Assert.Contains(before, b => System.Math.Abs(b.X + dx - t.X) <= 1 && System.Math.Abs(b.Y + dy - t.Y) <= 1));
+		Assert.Contains(after, t => !before.Any(b => b.Type == t.Type && System.Math.Abs(b.X + dx - t.X) <= 1 && System.Math.Abs(b.Y + dy - t.Y) <= 1));
 		Assert.InRange(fGauge - Jobs.Gauge(), 0.2f, 0.25f);	// the penalty, then the drain
 		c.Do("click Control", "wait 1");	// the menu closes: the time shows again
 		string time = c.Text("Time");
