@@ -59,7 +59,7 @@ public class BoardOutAnimator : IUpdateAble, IMsgAble
 				MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
 				mahjongTile.animationCompleted = false;
 				mahjongTile.elapsedTime = 0f;
-				mahjongTile.delayTime = (float)mahjongTile.boardPos.h * 0.3f;
+				mahjongTile.delayTime = mahjongTile.boardPos.h * 0.3f;
 				mahjongTile.animationTime = 1.2f;
 				mahjongTile.startPosition = mahjongTile.currentPosition;
 				mahjongTile.endPosition = new UnityEngine.Vector3(mahjongTile.startPosition.x, mahjongTile.startPosition.y - m_fViewHeight - UnityEngine.Random.Range(0f, m_fViewHeight), mahjongTile.startPosition.z);
@@ -68,7 +68,7 @@ public class BoardOutAnimator : IUpdateAble, IMsgAble
 
 		public override void Update(float fDTime)
 		{
-			bool flag = true;
+			bool bCompleted = true;
 			for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 			{
 				MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
@@ -89,15 +89,15 @@ public class BoardOutAnimator : IUpdateAble, IMsgAble
 						}
 						else
 						{
-							float num = mahjongTile.elapsedTime / mahjongTile.animationTime;
-							num = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInCubic, num, 0f, 1f, 1f, 0.5f, 0.5f);
-							mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * num;
+							float fRate = mahjongTile.elapsedTime / mahjongTile.animationTime;
+							fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInCubic, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
+							mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * fRate;
 						}
 					}
-					flag = false;
+					bCompleted = false;
 				}
 			}
-			if (flag)
+			if (bCompleted)
 			{
 				FormManager.GetInstance().HandleMessage(GameMsg.Create(MsgID.GameMsg_BoardAnimationCompleted));
 			}
@@ -115,25 +115,25 @@ public class BoardOutAnimator : IUpdateAble, IMsgAble
 		public override void Enter(GameMsg msg)
 		{
 			m_vBoardCenter = m_owner.m_gameCamera.cameraCenter;
-			float num = ScreenInfo.GetInstance().screenWidth / m_owner.m_gameCamera.cameraScale.x;
-			float num2 = ScreenInfo.GetInstance().screenHeight / m_owner.m_gameCamera.cameraScale.y;
-			int num3 = 0;
+			float fScreenInWidth = ScreenInfo.GetInstance().screenWidth / m_owner.m_gameCamera.cameraScale.x;
+			float fScreenInHeight = ScreenInfo.GetInstance().screenHeight / m_owner.m_gameCamera.cameraScale.y;
+			int nDirection = 0;
 			for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 			{
 				MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
-				num3 = ((!(mahjongTile.currentPosition.x < m_vBoardCenter.x)) ? 1 : (-1));
+				nDirection = (mahjongTile.currentPosition.x < m_vBoardCenter.x) ? -1 : 1;
 				mahjongTile.animationCompleted = false;
 				mahjongTile.elapsedTime = 0f;
-				mahjongTile.delayTime = (float)mahjongTile.boardPos.h * 0.3f;
+				mahjongTile.delayTime = mahjongTile.boardPos.h * 0.3f;
 				mahjongTile.animationTime = 1.2f;
 				mahjongTile.startPosition = mahjongTile.currentPosition;
-				mahjongTile.endPosition = new UnityEngine.Vector3(mahjongTile.startPosition.x + (num + UnityEngine.Random.Range(0f, num)) * (float)num3, m_vBoardCenter.y + num2 / 2f - UnityEngine.Random.Range(0f, num2), mahjongTile.startPosition.z);
+				mahjongTile.endPosition = new UnityEngine.Vector3(mahjongTile.startPosition.x + (fScreenInWidth + UnityEngine.Random.Range(0f, fScreenInWidth)) * nDirection, m_vBoardCenter.y + fScreenInHeight / 2f - UnityEngine.Random.Range(0f, fScreenInHeight), mahjongTile.startPosition.z);
 			}
 		}
 
 		public override void Update(float fDTime)
 		{
-			bool flag = true;
+			bool bCompleted = true;
 			for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 			{
 				MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
@@ -154,15 +154,15 @@ public class BoardOutAnimator : IUpdateAble, IMsgAble
 						}
 						else
 						{
-							float num = mahjongTile.elapsedTime / mahjongTile.animationTime;
-							num = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInCubic, num, 0f, 1f, 1f, 0.5f, 0.5f);
-							mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * num;
+							float fRate = mahjongTile.elapsedTime / mahjongTile.animationTime;
+							fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInCubic, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
+							mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * fRate;
 						}
 					}
-					flag = false;
+					bCompleted = false;
 				}
 			}
-			if (flag)
+			if (bCompleted)
 			{
 				FormManager.GetInstance().HandleMessage(GameMsg.Create(MsgID.GameMsg_BoardAnimationCompleted));
 			}

@@ -79,18 +79,18 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			if (m_nStep == 0)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 0.7f)
+				if (m_fAnimationTime >= ShrinkTime)
 				{
-					m_fAnimationTime = 0.7f;
+					m_fAnimationTime = ShrinkTime;
 					m_nStep++;
 				}
-				float num = m_fAnimationTime / 0.7f;
-				num = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInBack, num, 0f, 1f, 1f, 0.5f, 0.5f);
+				float fRate = m_fAnimationTime / ShrinkTime;
+				fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInBack, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
 				for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 				{
 					MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
-					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * num;
-					mahjongTile.compSpriteRenderer.color = new UnityEngine.Vector4(1f, 1f, 1f, 0.5f + 0.5f * num);
+					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * fRate;
+					mahjongTile.compSpriteRenderer.color = new UnityEngine.Vector4(1f, 1f, 1f, 0.5f + 0.5f * fRate);
 				}
 				if (m_nStep == 1)
 				{
@@ -100,7 +100,7 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			else if (m_nStep == 1)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 0.3f)
+				if (m_fAnimationTime >= WaitTime)
 				{
 					m_fAnimationTime = 0f;
 					m_nStep++;
@@ -109,17 +109,17 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			else if (m_nStep == 2)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 0.7f)
+				if (m_fAnimationTime >= SpreadTime)
 				{
-					m_fAnimationTime = 0.7f;
+					m_fAnimationTime = SpreadTime;
 					m_nStep++;
 				}
-				float num2 = m_fAnimationTime / 0.7f;
-				num2 = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutBack, num2, 0f, 1f, 1f, 0.5f, 0.5f);
-				for (int j = 0; j < m_owner.m_gameBoard.m_lstTiles.Count; j++)
+				float fRate = m_fAnimationTime / SpreadTime;
+				fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutBack, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
+				for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 				{
-					MahjongTile mahjongTile2 = m_owner.m_gameBoard.m_lstTiles[j];
-					mahjongTile2.currentPosition = mahjongTile2.endPosition + (mahjongTile2.basePosition - mahjongTile2.endPosition) * num2;
+					MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
+					mahjongTile.currentPosition = mahjongTile.endPosition + (mahjongTile.basePosition - mahjongTile.endPosition) * fRate;
 				}
 			}
 			else
@@ -152,21 +152,21 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			m_nStep = 0;
 			m_fAnimationTime = 0f;
 			m_vBoardCenter = m_owner.m_gameCamera.cameraCenter;
-			float num = ScreenInfo.GetInstance().screenWidth / m_owner.m_gameCamera.cameraScale.x;
-			float num2 = ScreenInfo.GetInstance().screenHeight / m_owner.m_gameCamera.cameraScale.y;
-			float num3 = UnityEngine.Mathf.Min(num, num2);
-			float num4 = num3 * 0.4f;
-			float num5 = num3 * 0.6f;
+			float fScreenInWidth = ScreenInfo.GetInstance().screenWidth / m_owner.m_gameCamera.cameraScale.x;
+			float fScreenInHeight = ScreenInfo.GetInstance().screenHeight / m_owner.m_gameCamera.cameraScale.y;
+			float fViewSize = UnityEngine.Mathf.Min(fScreenInWidth, fScreenInHeight);
+			float fMinRadius = fViewSize * 0.4f;
+			float fMaxRadius = fViewSize * 0.6f;
 			for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 			{
 				MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
-				float num6 = UnityEngine.Random.Range(num4, num5);
-				mahjongTile.direction = new UnityEngine.Vector3(0f, num6, 0f);
+				float fRadius = UnityEngine.Random.Range(fMinRadius, fMaxRadius);
+				mahjongTile.direction = new UnityEngine.Vector3(0f, fRadius, 0f);
 				float angle = UnityEngine.Random.Range(0f, 360f);
 				mahjongTile.direction = UnityEngine.Quaternion.AngleAxis(angle, new UnityEngine.Vector3(0f, 0f, 1f)) * mahjongTile.direction;
 				mahjongTile.startPosition = mahjongTile.currentPosition;
 				mahjongTile.endPosition = m_vBoardCenter + mahjongTile.direction;
-				mahjongTile.velocity = 0f - UnityEngine.Random.Range(360f, 720f);
+				mahjongTile.velocity = -UnityEngine.Random.Range(360f, 720f);
 			}
 		}
 
@@ -175,17 +175,17 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			if (m_nStep == 0)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 0.7f)
+				if (m_fAnimationTime >= SpreadTime)
 				{
-					m_fAnimationTime = 0.7f;
+					m_fAnimationTime = SpreadTime;
 					m_nStep++;
 				}
-				float num = m_fAnimationTime / 0.7f;
-				num = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutCubic, num, 0f, 1f, 1f, 0.5f, 0.5f);
+				float fRate = m_fAnimationTime / SpreadTime;
+				fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutCubic, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
 				for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 				{
 					MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
-					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * num;
+					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * fRate;
 				}
 				if (m_nStep == 1)
 				{
@@ -195,42 +195,42 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			else if (m_nStep == 1)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 0.25f)
+				if (m_fAnimationTime >= RotationTime)
 				{
-					m_fAnimationTime = 0.25f;
+					m_fAnimationTime = RotationTime;
 					m_nStep++;
 				}
-				for (int j = 0; j < m_owner.m_gameBoard.m_lstTiles.Count; j++)
+				for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 				{
-					MahjongTile mahjongTile2 = m_owner.m_gameBoard.m_lstTiles[j];
-					mahjongTile2.direction = UnityEngine.Quaternion.AngleAxis(mahjongTile2.velocity * fDTime / 20f, new UnityEngine.Vector3(0f, 0f, 1f)) * mahjongTile2.direction;
-					mahjongTile2.currentPosition = m_vBoardCenter + mahjongTile2.direction;
+					MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
+					mahjongTile.direction = UnityEngine.Quaternion.AngleAxis(mahjongTile.velocity * fDTime / 20f, new UnityEngine.Vector3(0f, 0f, 1f)) * mahjongTile.direction;
+					mahjongTile.currentPosition = m_vBoardCenter + mahjongTile.direction;
 				}
 				if (m_nStep == 2)
 				{
 					m_fAnimationTime = 0f;
-					for (int k = 0; k < m_owner.m_gameBoard.m_lstTiles.Count; k++)
+					for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 					{
-						MahjongTile mahjongTile3 = m_owner.m_gameBoard.m_lstTiles[k];
-						mahjongTile3.startPosition = mahjongTile3.currentPosition;
-						mahjongTile3.endPosition = mahjongTile3.basePosition;
+						MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
+						mahjongTile.startPosition = mahjongTile.currentPosition;
+						mahjongTile.endPosition = mahjongTile.basePosition;
 					}
 				}
 			}
 			else if (m_nStep == 2)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 0.7f)
+				if (m_fAnimationTime >= ShrinkTime)
 				{
-					m_fAnimationTime = 0.7f;
+					m_fAnimationTime = ShrinkTime;
 					m_nStep++;
 				}
-				float num2 = m_fAnimationTime / 0.7f;
-				num2 = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInBack, num2, 0f, 1f, 1f, 0.5f, 0.5f);
-				for (int l = 0; l < m_owner.m_gameBoard.m_lstTiles.Count; l++)
+				float fRate = m_fAnimationTime / ShrinkTime;
+				fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInBack, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
+				for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 				{
-					MahjongTile mahjongTile4 = m_owner.m_gameBoard.m_lstTiles[l];
-					mahjongTile4.currentPosition = mahjongTile4.startPosition + (mahjongTile4.endPosition - mahjongTile4.startPosition) * num2;
+					MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
+					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * fRate;
 				}
 				if (m_nStep == 3)
 				{
@@ -273,18 +273,18 @@ public class BoardShuffleAnimator : IUpdateAble, IMsgAble
 			if (m_nStep == 0)
 			{
 				m_fAnimationTime += fDTime;
-				if (m_fAnimationTime >= 1.5f)
+				if (m_fAnimationTime >= AnimationTime)
 				{
 					m_nStep++;
 				}
-				m_fAnimationTime = UnityEngine.Mathf.Min(m_fAnimationTime, 1.5f);
-				float num = m_fAnimationTime / 1.5f;
-				num = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInOutQuad, num, 0f, 1f, 1f, 0.5f, 0.5f);
+				m_fAnimationTime = UnityEngine.Mathf.Min(m_fAnimationTime, AnimationTime);
+				float fRate = m_fAnimationTime / AnimationTime;
+				fRate = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInOutQuad, fRate, 0f, 1f, 1f, 0.5f, 0.5f);
 				for (int i = 0; i < m_owner.m_gameBoard.m_lstTiles.Count; i++)
 				{
 					MahjongTile mahjongTile = m_owner.m_gameBoard.m_lstTiles[i];
-					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * num;
-					mahjongTile.compSpriteRenderer.color = new UnityEngine.Vector4(1f, 1f, 1f, 0.5f + 0.5f * num);
+					mahjongTile.currentPosition = mahjongTile.startPosition + (mahjongTile.endPosition - mahjongTile.startPosition) * fRate;
+					mahjongTile.compSpriteRenderer.color = new UnityEngine.Vector4(1f, 1f, 1f, 0.5f + 0.5f * fRate);
 				}
 			}
 			else
