@@ -57,10 +57,10 @@ public class GameUtil
 
     public static void RandomInit()
     {
-        System.DateTime myDateTime = new System.DateTime(2010, 01, 01, 00, 00, 00, System.DateTimeKind.Utc);
+        System.DateTime baseDateTime = new System.DateTime(2010, 01, 01, 00, 00, 00, System.DateTimeKind.Utc);
         // The seed is the number of whole seconds elapsed since a fixed UTC reference time, so it
         // changes on every run.
-        int deltaSec = (int)((System.DateTime.UtcNow - myDateTime).TotalSeconds);
+        int deltaSec = (int)((System.DateTime.UtcNow - baseDateTime).TotalSeconds);
         Random.InitState(deltaSec);
     }
 

@@ -55,10 +55,10 @@ public class LevelListController : MonoBehaviour, IUpdateAble, IMsgAble
             }
             else
             {
-                float fAnimationTime = m_fFadeInDTime / AnimationTime;
-                fAnimationTime = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutQuint, fAnimationTime
+                float fRatio = m_fFadeInDTime / AnimationTime;
+                fRatio = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutQuint, fRatio
                     , 0.0f, 1.0f, 1.0f, 0.5f, 0.5f);
-                m_owner.m_canvasGroup.alpha = fAnimationTime;
+                m_owner.m_canvasGroup.alpha = fRatio;
             }
         }
         public override void HandleMessage(GameMsg msg)
@@ -115,10 +115,10 @@ public class LevelListController : MonoBehaviour, IUpdateAble, IMsgAble
             }
             else
             {
-                float fAnimationTime = m_fFadeOutDTime / AnimationTime;
-                fAnimationTime = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInQuint, fAnimationTime
+                float fRatio = m_fFadeOutDTime / AnimationTime;
+                fRatio = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInQuint, fRatio
                     , 0.0f, 1.0f, 1.0f, 0.5f, 0.5f);
-                m_owner.m_canvasGroup.alpha = 1.0f - fAnimationTime;
+                m_owner.m_canvasGroup.alpha = 1.0f - fRatio;
             }
         }
         public override void HandleMessage(GameMsg msg)

@@ -42,14 +42,14 @@ public class ResourceManager : MonoBehaviour
 	public Sprite[] m_sprCategoryAwardMark = new Sprite[2];
 	public Sprite[] m_sprLevelStar = new Sprite[2];
 
-	private static ResourceManager m_intance = null;
+	private static ResourceManager m_instance = null;
 	// Constructor
 	private ResourceManager() { }
 	public static ResourceManager GetInstance()
 	{
-		if (m_intance == null)
-			m_intance = GameObject.Find("ResourceManager").GetComponent<ResourceManager>();
-		return m_intance;
+		if (m_instance == null)
+			m_instance = GameObject.Find("ResourceManager").GetComponent<ResourceManager>();
+		return m_instance;
 	}
 
 	// Use this for initialization

@@ -98,7 +98,7 @@ public class ResultPopup : MonoBehaviour, IBaseForm
 
                     #region 별 효과
                     // 별 애니메이션 표시
-                    float fstarAnimationDelay = 0;
+                    float fStarAnimationDelay = 0;
                     for (int i = 0; i < 3; i++)
                     {
                         // 이 보드에서 받은 별 갯수까지만 출력
@@ -106,33 +106,33 @@ public class ResultPopup : MonoBehaviour, IBaseForm
                             continue;
 
                         if(i>0)
-                            fstarAnimationDelay += StarAnimationInterval;
+                            fStarAnimationDelay += StarAnimationInterval;
 
-                        GameObject obj = m_owner.m_imgStars[i].gameObject;
-                        obj.SetActive(true);
+                        GameObject goStar = m_owner.m_imgStars[i].gameObject;
+                        goStar.SetActive(true);
 
-                        iTween.ScaleFrom(obj,
+                        iTween.ScaleFrom(goStar,
                             iTween.Hash("scale", new Vector3(5, 5, 5),
                             "easeType", "easeInQuint",
                             "time", StarAnimationTime,
                             "islocal", true,
-                            "delay", fstarAnimationDelay));
+                            "delay", fStarAnimationDelay));
 
-                        iTween.FadeFrom(obj,
+                        iTween.FadeFrom(goStar,
                             iTween.Hash("a", 0,
                             "easeType", "easeInQuint",
                             "time", StarAnimationTime,
-                            "delay", fstarAnimationDelay));
+                            "delay", fStarAnimationDelay));
 
                         ParticleSystem ptc = GameObject.Instantiate<ParticleSystem>(ResourceManager.GetInstance().m_ptcResultFireWork);
                         GameUtil.TransformSetParent(m_owner.transform, ptc.transform);
                         ptc.transform.localPosition = m_owner.transform.worldToLocalMatrix.MultiplyPoint(m_owner.m_imgStars[i].transform.position);
                         ParticleSystem.MainModule main = ptc.main;
-                        main.startDelay = fstarAnimationDelay + StarAnimationTime;
+                        main.startDelay = fStarAnimationDelay + StarAnimationTime;
                     }
                     #endregion
 
-                    float fTotalAnimationTime =  m_owner.m_boardData.starCount>0 ? fstarAnimationDelay + StarAnimationTime : 0;
+                    float fTotalAnimationTime =  m_owner.m_boardData.starCount>0 ? fStarAnimationDelay + StarAnimationTime : 0;
 
 
                     #region 점수 에니메이션 표시

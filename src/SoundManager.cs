@@ -203,7 +203,7 @@ public class SoundManager : MonoBehaviour
 {
 	private static SoundManager m_instance = null;
 
-	public AudioData[] m_arrAudioData = new AudioData[7];
+	public AudioData[] m_arrAudioData = new AudioData[(int)SoundIndex.SoundIndex_Count];
 
 	float m_fElapsedTime;
 	bool m_bPaused;
@@ -397,15 +397,15 @@ public class SoundManager : MonoBehaviour
 		{
 			if(m_arrAudioData[ii].m_bBGM)
 			{
-				List<AudioSource> lstSourece = m_arrAudioData[ii].GetSourceList();
-				for(int jj=0; jj<lstSourece.Count; jj++)
+				List<AudioSource> lstSource = m_arrAudioData[ii].GetSourceList();
+				for(int jj=0; jj<lstSource.Count; jj++)
 				{
-					if(lstSourece[jj].isPlaying)
+					if(lstSource[jj].isPlaying)
 					{
 						if (Util_Platform.IsMusicPlaying())
-							lstSourece[jj].volume = 0.0f;
+							lstSource[jj].volume = 0.0f;
 						else
-							lstSourece[jj].volume = m_arrAudioData[ii].m_fAdjustVolumeRatio * GameOption.GetInstance().backgroundSoundRatio * m_arrAudioData[ii].tintVolume;
+							lstSource[jj].volume = m_arrAudioData[ii].m_fAdjustVolumeRatio * GameOption.GetInstance().backgroundSoundRatio * m_arrAudioData[ii].tintVolume;
 					}
 				}
 			}

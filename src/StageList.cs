@@ -31,7 +31,7 @@ public class StageList : MonoBehaviour, IMsgAble, IUpdateAble
     void Start()
     {
 		m_fsm.PushState(m_stateReady);
-		m_contents.GetComponent<RectTransform>().sizeDelta = new Vector2(700, 3250);
+		m_contents.sizeDelta = new Vector2(700, 3250);
 	}
 
 	public void GameUpdate(float fDTime)
@@ -47,7 +47,6 @@ public class StageList : MonoBehaviour, IMsgAble, IUpdateAble
 			{
 				if (gameObject.activeSelf)
 				{
-					float contentHeght = m_contents.GetComponent<RectTransform>().rect.height / 3;
 					float screenWidth = ScreenInfo.GetInstance().screenWidth;
 					for(int i = 0; i < m_contents.transform.childCount; ++i)
 					{
@@ -80,29 +79,28 @@ public class StageList : MonoBehaviour, IMsgAble, IUpdateAble
 		GameUtil.DestroyAllChildren(0, m_contents.gameObject);
 		Image image = Instantiate(m_prefabHead);
 		GameUtil.TransformSetParent(m_contents.transform, image.transform);
-		image.transform.localPosition = new Vector3(m_contents.GetComponent<RectTransform>().rect.width/2, 0, 0);
+		image.transform.localPosition = new Vector3(m_contents.rect.width/2, 0, 0);
 		float head = -175;
 		float margin = 0;
 		float pos = head;
 		float height = head;
 		if (m_fContentsWidth == 0)
-			m_fContentsWidth = m_contents.GetComponent<RectTransform>().sizeDelta.x;
+			m_fContentsWidth = m_contents.sizeDelta.x;
 		for (int i = 0; i < GameDB.GetInstance().categoryCount; ++i)
 		{
 			StageListItem item = Instantiate(ResourceManager.GetInstance().m_stageListItem);
 			GameUtil.TransformSetParent(m_contents.transform, item.transform);
-			float item_width = item.GetComponent<RectTransform>().rect.width;
-			float item_height = item.GetComponent<RectTransform>().rect.height;
+			float itemHeight = item.GetComponent<RectTransform>().rect.height;
 			item.Init(i, i == StageListPopup.GetInstance().playingCategoryIndex);
 			item.transform.localPosition = new Vector3(m_fContentsWidth / 2, pos, item.transform.localPosition.z);
 
-			height = pos - item_height;
+			height = pos - itemHeight;
 			pos = height + margin;
 
 			int nIndex = i;
 			item.GetComponent<Button>().onClick.AddListener(() => OnStageListItemClick(nIndex));
 		}
-		m_contents.GetComponent<RectTransform>().sizeDelta = new Vector2(m_fContentsWidth-17, -height);
+		m_contents.sizeDelta = new Vector2(m_fContentsWidth-17, -height);
 	}
 
 	public class StateReady : IFsmState<StageList>
