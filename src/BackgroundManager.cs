@@ -68,11 +68,10 @@ public class BackgroundManager : MonoBehaviour, IUpdateAble, IMsgAble
 
     private Sprite GetSprite(int nIndex)
     {
-        if (nIndex > 0 && nIndex <= 14)
+        if (nIndex > 0 && nIndex <= GameOption.BackgroundCount)
         {
             string filePath = "Images/Backgrounds/bg" + nIndex;
-            Sprite sprite = Resources.Load<Sprite>(filePath);
-            return sprite;
+            return Resources.Load<Sprite>(filePath);
         }
         return null;
     }

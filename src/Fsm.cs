@@ -30,10 +30,10 @@ public class Fsm<entity_type>
     public void PushState( IFsmState<entity_type> state, GameMsg msg, bool bCallStateFuncs = true )
     {
         state.m_owner = m_owner;
-        IFsmState<entity_type> topState = this.topState;
+        IFsmState<entity_type> oldTopState = this.topState;
         m_lstStates.Add( state );
-        if( topState != null && bCallStateFuncs ) {
-            topState.Suspend( state );
+        if( oldTopState != null && bCallStateFuncs ) {
+            oldTopState.Suspend( state );
         }
         if ( bCallStateFuncs ) {
             state.Enter( msg );
@@ -147,7 +147,7 @@ public abstract class IFsmState<entity_type>
     {
     }
 
-    public virtual void Resume( IFsmState<entity_type> topState )
+    public virtual void Resume( IFsmState<entity_type> poppedState )
     {
     }
 

@@ -13,12 +13,12 @@ public class GameCamera : IUpdateAble, IMsgAble
     }
     public void GameUpdate(float fDTime)
     {
-        float dS = m_fTargetScale - m_targetTransform.localScale.x;
+        float fDScale = m_fTargetScale - m_targetTransform.localScale.x;
         Vector3 vDP = m_vTargetPosition - m_targetTransform.localPosition;
-        float fTime = (m_fTargetScale < m_targetTransform.localScale.x) ? (fDTime / 0.5f) : (fDTime / 4f);
-        float fNewScale = m_targetTransform.localScale.x + dS * fTime;
+        float fRate = (m_fTargetScale < m_targetTransform.localScale.x) ? (fDTime / 0.5f) : (fDTime / 4f);
+        float fNewScale = m_targetTransform.localScale.x + fDScale * fRate;
         m_targetTransform.localScale = new Vector3(fNewScale, fNewScale, fNewScale);
-        m_targetTransform.localPosition = m_targetTransform.localPosition + vDP * fTime;
+        m_targetTransform.localPosition = m_targetTransform.localPosition + vDP * fRate;
     }
     void CalcTargetTransform(bool bForce)
     {
@@ -27,7 +27,6 @@ public class GameCamera : IUpdateAble, IMsgAble
             if (!bForce && m_gameBoard.m_lstTiles.Count <= 2) return;
             if (!bForce && !GameOption.GetInstance().useAutoZoomIn) return;
 
-            float fOrgScale = m_fTargetScale;
             float fL = 0, fR = 0;
             float fT = 0, fB = 0;
 
@@ -66,13 +65,13 @@ public class GameCamera : IUpdateAble, IMsgAble
             float fTargetScale = Mathf.Min(fScaleX, fScaleY);
             fTargetScale = Mathf.Min(fTargetScale, 1);
 
-            Vector2 v = new Vector2((fMinX + fMaxX)/2,(fMaxY + fMinY)/2);
+            Vector2 vCenter = new Vector2((fMinX + fMaxX)/2,(fMaxY + fMinY)/2);
 
             if (bForce || Mathf.Abs(m_fTargetScale - fTargetScale) > 0.02f)
             {
                 m_fTargetScale = fTargetScale;
             }
-            m_vTargetPosition.Set(-v.x * m_fTargetScale, -v.y * m_fTargetScale, m_gameBoard.transform.localPosition.z);
+            m_vTargetPosition.Set(-vCenter.x * m_fTargetScale, -vCenter.y * m_fTargetScale, m_gameBoard.transform.localPosition.z);
         }
     }
     public void SetTargetTransform(bool bLerp, bool bForce = false)

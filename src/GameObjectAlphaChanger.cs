@@ -29,25 +29,25 @@ public class GameObjectAlphaChanger : MonoBehaviour
     {
         // GetComponentsInChildren includes this object itself and, by default, skips inactive
         // children, so inactive children are not captured.
-        Image[] lstImage = base.GetComponentsInChildren<Image>();
-        for( int i = 0; i < lstImage.Length; ++i )
+        Image[] arrImage = base.GetComponentsInChildren<Image>();
+        for( int i = 0; i < arrImage.Length; ++i )
         {
-            m_lstImage.Add( lstImage[ i ] );
-            m_lstImageColor.Add( lstImage[ i ].color );
+            m_lstImage.Add( arrImage[ i ] );
+            m_lstImageColor.Add( arrImage[ i ].color );
         }
 
-        Text[] lstText = base.GetComponentsInChildren<Text>();
-        for( int i = 0; i < lstText.Length; ++i )
+        Text[] arrText = base.GetComponentsInChildren<Text>();
+        for( int i = 0; i < arrText.Length; ++i )
         {
-            m_lstText.Add( lstText[i] );
-            m_lstTextColor.Add( lstText[ i ].color );
+            m_lstText.Add( arrText[i] );
+            m_lstTextColor.Add( arrText[ i ].color );
         }
 
-        TextMeshProUGUI[] lstProText = base.GetComponentsInChildren<TextMeshProUGUI>();
-        for( int i=0; i<lstProText.Length; ++i )
+        TextMeshProUGUI[] arrProText = base.GetComponentsInChildren<TextMeshProUGUI>();
+        for( int i=0; i<arrProText.Length; ++i )
         {
-            m_lstProText.Add( lstProText[i] );
-            m_lstProTextColor.Add( lstProText[i].color );
+            m_lstProText.Add( arrProText[i] );
+            m_lstProTextColor.Add( arrProText[i].color );
         }
     }
 

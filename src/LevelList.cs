@@ -49,9 +49,9 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
             }
         }
 
-        public override void Resume(IFsmState<LevelList> topState)
+        public override void Resume(IFsmState<LevelList> poppedState)
         {
-            if (topState == m_owner.m_stateOpen)
+            if (poppedState == m_owner.m_stateOpen)
             {
                 m_owner.m_fsm.PopAndPushState(m_owner.m_stateNormal);
                 FormManager.GetInstance().HandleMessage(GameMsg.Create(MsgID.GameMsg_ScrollListAnimationCompleted));
@@ -197,14 +197,14 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
             }
         }
 
-        public override void Resume(IFsmState<LevelList> topState)
+        public override void Resume(IFsmState<LevelList> poppedState)
         {
-            if (topState == m_owner.m_stateClose)
+            if (poppedState == m_owner.m_stateClose)
             {
                 m_owner.m_fsm.PopAndPushState(m_owner.m_stateReady);
                 FormManager.GetInstance().HandleMessage(GameMsg.Create(MsgID.GameMsg_ScrollListAnimationCompleted));
             }
-            else if (topState == m_owner.m_stateChangeShowType)
+            else if (poppedState == m_owner.m_stateChangeShowType)
             {
                 FormManager.GetInstance().HandleMessage(GameMsg.Create(MsgID.GameMsg_LevelListShowTypeChanged));
             }
@@ -225,13 +225,13 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
         {
 
         }
-        public override void Resume(IFsmState<LevelList> topState)
+        public override void Resume(IFsmState<LevelList> poppedState)
         {
-            if (topState == m_owner.m_stateClose)
+            if (poppedState == m_owner.m_stateClose)
             {
                 m_owner.m_fsm.PushState(m_owner.m_stateOpen);
             }
-            else if (topState == m_owner.m_stateOpen)
+            else if (poppedState == m_owner.m_stateOpen)
             {
                 m_owner.m_fsm.PopState();
             }

@@ -45,7 +45,7 @@ public class MultiToggleButton : MonoBehaviour
     /// Setting the index does not change the displayed sprite; the next click advances from the new
     /// value.
     /// </summary>
-    public int toggleIndexw
+    public int toggleIndex
     {
         get { return m_nIndex; }
         set { m_nIndex = value; }

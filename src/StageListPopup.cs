@@ -371,7 +371,7 @@ public class StageListPopup : MonoBehaviour, IBaseForm, IMsgAble, IUpdateAble
             m_owner.m_postMaskText.gameObject.SetActive(true);
         }
 
-        public override void Resume(IFsmState<StageListPopup> topState)
+        public override void Resume(IFsmState<StageListPopup> poppedState)
         {
             m_owner.m_postMaskText.gameObject.SetActive(false);
         }

@@ -14,10 +14,10 @@ public class StarGageControl : MonoBehaviour, IUpdateAble
 	// Start is called before the first frame update
 	void Start()
 	{
-		float nWidth = m_sliderScore.GetComponent<RectTransform>().rect.width;
+		float fWidth = m_sliderScore.GetComponent<RectTransform>().rect.width;
 		for (int i = 0; i < 3; ++i)
 		{
-			float fPos = BoardData.StarPosInGage[i] * nWidth - (nWidth / 2);
+			float fPos = BoardData.StarPosInGage[i] * fWidth - (fWidth / 2);
 			m_imgStars[i].transform.localPosition = new Vector3(fPos, 19, 0);
 		}
 	} 

@@ -418,9 +418,9 @@ public class TitleForm : MonoBehaviour, IBaseForm, IMsgAble, IUpdateAble
 			}
 		}
 
-		public override void Resume (IFsmState<TitleForm> topState)
+		public override void Resume (IFsmState<TitleForm> poppedState)
 		{
-			if (topState == m_owner.m_stateHidePopup)
+			if (poppedState == m_owner.m_stateHidePopup)
 				m_owner.m_fsm.PopAndPushState (m_owner.m_stateNormal);
 		}
 	}

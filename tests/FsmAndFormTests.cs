@@ -17,7 +17,7 @@ public class LogState : IFsmState<List<string>>
 	public override void Enter(GameMsg msg) { Log("enter " + msg.m_id); }
 	public override void Update(float fDTime) { Log("update"); }
 	public override void Suspend(IFsmState<List<string>> topState) { Log("suspend for " + ((LogState)topState).m_name); }
-	public override void Resume(IFsmState<List<string>> topState) { Log("resume from " + ((LogState)topState).m_name); }
+	public override void Resume(IFsmState<List<string>> poppedState) { Log("resume from " + ((LogState)poppedState).m_name); }
 	public override void Exit() { Log("exit"); }
 }
 
