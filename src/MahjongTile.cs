@@ -473,7 +473,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 		// Type 35 takes the next value of its own counter as its sub type. Four tiles created in a
 		// row get 0,1,2,3, and a fifth gets 0 again. Type 36 follows the same pattern with its own
 		// counter.
-		if( m_tileData.m_nTileType == 35 )
+		if( m_tileData.m_nTileType == (int)MahjongTileType.TYPE_SEASON )
 		{
 			m_tileData.m_nSubTileType = m_nSeasonTileSeq;
 			m_nSeasonTileSeq++;
@@ -483,7 +483,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 				m_nSeasonTileSeq = 0;
 			}
 		}
-		else if( m_tileData.m_nTileType == 36 )
+		else if( m_tileData.m_nTileType == (int)MahjongTileType.TYPE_FLOWER )
 		{
 			m_tileData.m_nSubTileType = m_nFlowerTileSeq;
 			m_nFlowerTileSeq++;
@@ -691,12 +691,10 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 												m_vFinalColor[2]*m_gameBoard.m_vTintColor[2],
 												m_vFinalColor[3]*m_gameBoard.m_vTintColor[3]);
 
-		Color currentColor = compSpriteRenderer.color;
-
 		// A tile hides itself once fully transparent and shows again when alpha returns. Dead and
 		// Undo are excluded: Dead must stay hidden, and Undo activates the tile while its final
 		// alpha is still 0, which would otherwise hide it again at once.
-		if( currentColor.a <= 0 && this.gameObject.activeSelf == true )
+		if( compSpriteRenderer.color.a <= 0 && this.gameObject.activeSelf == true )
 		{
 			if( m_fsm.topState != m_stateDead && m_fsm.topState != m_stateUndo )
 			{
@@ -730,7 +728,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 
 	private void MakePickOneShotParticle()
 	{
-		ParticleSystem pickOneShot = Object.Instantiate(ResourceManager.GetInstance().m_ptcTilePickOneShot) as ParticleSystem;
+		ParticleSystem pickOneShot = Object.Instantiate(ResourceManager.GetInstance().m_ptcTilePickOneShot);
 
 		// The particle is parented to the board, not the tile, so it stays where it spawned and
 		// survives the tile being deactivated.
@@ -820,7 +818,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 			m_owner.SetTargetColor(0.5f,1.0f,0.9f,1.0f);
 			m_owner.MakePickOneShotParticle();
 			
-			m_pickParticleLoop = Object.Instantiate(ResourceManager.GetInstance().m_ptcTilePickLoop) as ParticleSystem;
+			m_pickParticleLoop = Object.Instantiate(ResourceManager.GetInstance().m_ptcTilePickLoop);
 			GameUtil.TransformSetParent( m_owner.transform,m_pickParticleLoop.transform );
 			// The looping effect is a child of the tile, drawn one order above it. Simulating in
 			// board space keeps emitted particles in board space.
@@ -901,7 +899,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 		{
 			for( int i=0 ; i<4 ; i++ )
 			{
-				m_vSplinePosition[i] = new Vector3();
+				m_vSplinePosition[i] = new Vector2();
 			}
 		}
 
@@ -939,8 +937,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 				m_vSplinePosition[0] = m_owner.currentPosition;
 				m_vSplinePosition[1] = m_vMatchPosition;
 				
-				Vector2 vLength = m_vSplinePosition[0] - m_vSplinePosition[1];
-				float fLength = vLength.magnitude;
+				float fLength = (m_vSplinePosition[0] - m_vSplinePosition[1]).magnitude;
 				
 				m_vSplinePosition[2].Set(-fLength,0);
 				m_vSplinePosition[3].Set(1000.0f,0);
@@ -954,8 +951,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 				m_vSplinePosition[0] = m_owner.currentPosition;
 				m_vSplinePosition[1] = m_vMatchPosition;
 				
-				Vector2 vLength = m_vSplinePosition[0] - m_vSplinePosition[1];
-				float fLength = vLength.magnitude;
+				float fLength = (m_vSplinePosition[0] - m_vSplinePosition[1]).magnitude;
 				
 				m_vSplinePosition[2].Set(fLength,0);
 				m_vSplinePosition[3].Set(-1000.0f,0);
@@ -963,7 +959,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 			
 			m_fAnimationTime = 0;
 			
-			m_ptcTail = Object.Instantiate(ResourceManager.GetInstance().m_ptcTileTail) as ParticleSystem;
+			m_ptcTail = Object.Instantiate(ResourceManager.GetInstance().m_ptcTileTail);
 			GameUtil.TransformSetParent( m_owner.m_gameBoard.transform,m_ptcTail.transform );
 			// Order 999 sits just under the raised tile (at least 1000), so the trail draws behind
 			// it.
@@ -987,12 +983,12 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 					// it fades.
 					m_owner.SetTargetColor(0,1.0f,1.0f,0);
 					
-					ParticleSystem pickOneShot = Object.Instantiate(ResourceManager.GetInstance().m_ptcTilePickOneShot) as ParticleSystem;
+					ParticleSystem pickOneShot = Object.Instantiate(ResourceManager.GetInstance().m_ptcTilePickOneShot);
 					GameUtil.TransformSetParent( m_owner.m_gameBoard.transform, pickOneShot.transform );
 					pickOneShot.transform.localPosition = m_owner.transform.localPosition;
 					pickOneShot.transform.localScale = new Vector3(1.1f,1.1f,1.1f);
 					
-					pickOneShot = Object.Instantiate(ResourceManager.GetInstance().m_ptcMatch) as ParticleSystem;
+					pickOneShot = Object.Instantiate(ResourceManager.GetInstance().m_ptcMatch);
 					GameUtil.TransformSetParent( m_owner.m_gameBoard.transform, pickOneShot.transform );
 					pickOneShot.transform.localPosition = m_owner.transform.localPosition;
 					
@@ -1151,7 +1147,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 				else
 				{
 					float fRatio = m_fAnimationTime/AnimationTime;
-					float fPosRatio = EasingFunction.GetInstance().GetPosition(
+					float fShrinkRatio = EasingFunction.GetInstance().GetPosition(
 						EasingFunction.FunctionType.EaseInBack,
 						fRatio,
 						0,
@@ -1160,10 +1156,10 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 						0.5f,
 						0.5f);
 
-					float fInversePosRatio = 1.0f - fPosRatio;
+					float fScaleRatio = 1.0f - fShrinkRatio;
 
 					m_owner.SetTargetColor(1.0f,1.0f,1.0f,(1.0f - fRatio));
-					m_owner.transform.localScale = new Vector3( vOriginScale.x*fInversePosRatio, vOriginScale.y*fInversePosRatio, vOriginScale.z*fInversePosRatio );
+					m_owner.transform.localScale = new Vector3( vOriginScale.x*fScaleRatio, vOriginScale.y*fScaleRatio, vOriginScale.z*fScaleRatio );
 				}
 			}
 			else
@@ -1373,7 +1369,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 			// exactly.
 			m_vPrevPosition = m_owner.transform.localPosition;
 
-			m_sprHintTile = Object.Instantiate(ResourceManager.GetInstance().m_sprHintTile) as SpriteRenderer;
+			m_sprHintTile = Object.Instantiate(ResourceManager.GetInstance().m_sprHintTile);
 			GameUtil.TransformSetParent( m_owner.transform, m_sprHintTile.transform );
 			// The hint marker is a child of the tile, so it moves with the bounce, one order above
 			// the tile.
@@ -1497,8 +1493,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 		/// </summary>
 		public override void Enter(GameMsg msg)
 		{
-			SpriteRenderer spriteRenderer = m_owner.m_compSpriteRenderer;
-			spriteRenderer.sortingOrder += MahjongTile.m_nDeadTileStartSpriteOrder;
+			m_owner.m_compSpriteRenderer.sortingOrder += MahjongTile.m_nDeadTileStartSpriteOrder;
 			
 			float cameraScaleX	= m_owner.m_gameBoard.m_game.gameCamera.cameraScale.x;
 			float cameraScaleY	= m_owner.m_gameBoard.m_game.gameCamera.cameraScale.y;
@@ -1536,19 +1531,19 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 				m_fAnimationTime += fDTime;
 				m_fAnimationTime = Mathf.Min(m_fAnimationTime,AnimationTime);
 				
-				float fPosRatio = m_fAnimationTime/AnimationTime;
+				float fTimeRatio = m_fAnimationTime/AnimationTime;
 				float fScaleRatio = EasingFunction.GetInstance().GetPosition(
 					EasingFunction.FunctionType.EaseOutBack,
-					fPosRatio,
+					fTimeRatio,
 					0,
 					1.0f,
 					1.0f,
 					0.005f,
 					0.5f);
 				
-				float fSizeRatio = EasingFunction.GetInstance().GetPosition(
+				float fMoveRatio = EasingFunction.GetInstance().GetPosition(
 					EasingFunction.FunctionType.EaseOutQuad,
-					fPosRatio,
+					fTimeRatio,
 					0,
 					1.0f,
 					1.0f,
@@ -1557,7 +1552,7 @@ public class MahjongTile : MonoBehaviour, IUpdateAble, IMsgAble
 
 				// Position eases from start to base with the quad curve. Scale uses a separate
 				// back curve: fScale is 3 at a ratio of 0 and 1 at a ratio of 1.
-				m_owner.currentPosition = m_owner.startPosition + (m_owner.endPosition - m_owner.startPosition) * fSizeRatio;
+				m_owner.currentPosition = m_owner.startPosition + (m_owner.endPosition - m_owner.startPosition) * fMoveRatio;
 				
 				float fScale = 3.0f + -2.0f * fScaleRatio;
 				m_owner.transform.localScale = new Vector3( fScale, fScale, fScale );
