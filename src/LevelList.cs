@@ -106,7 +106,6 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
 
             m_owner.ItemDynamicRecreate();
 
-            Rect rectReverseRect = m_owner.m_contents.GetComponent<RectTransform>().rect;
             float fScreenHeight = ScreenInfo.GetInstance().screenHeight;
             int nIndex = 0;
             for (int i = 0; i < m_owner.m_lstItemData.Count; i++)
@@ -150,10 +149,10 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
                         m_bAnimationCompleted = false;
                         item.m_fAnimationTime -= fDTime;
                         item.m_fAnimationTime = Mathf.Max(0.0f, item.m_fAnimationTime);
-                        float fPosAnimationTime = (1.0f - item.m_fAnimationTime / item.m_fDelayTime);
-                        float fYPos = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutQuad, fPosAnimationTime
+                        float fRatio = (1.0f - item.m_fAnimationTime / item.m_fDelayTime);
+                        float fEasedRatio = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutQuad, fRatio
                             , 0.0f, 1.0f, 1.0f, 0.5f, 0.5f);
-                        item.transform.localPosition = item.m_vStartPos + (item.m_vEndPos - item.m_vStartPos) * fYPos;
+                        item.transform.localPosition = item.m_vStartPos + (item.m_vEndPos - item.m_vStartPos) * fEasedRatio;
                     }
                 }
             }
@@ -254,7 +253,7 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
                 return;
             }
 
-            float fContentHeight = m_owner.m_contents.GetComponent<RectTransform>().rect.height + 32.0f;
+            float fContentHeight = m_owner.m_contents.rect.height + 32.0f;
             float fScreenHeight = ScreenInfo.GetInstance().screenHeight;
             for (int i = 0; i < m_owner.m_lstItemData.Count; i++)
             {
@@ -296,10 +295,10 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
                         m_bAnimationCompleted = false;
                         item.m_fAnimationTime -= fDTime;
                         item.m_fAnimationTime = Mathf.Max(0.0f, item.m_fAnimationTime);
-                        float fPosAnimationTime = (1.0f - item.m_fAnimationTime / item.m_fDelayTime);
-                        float fYPos = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInQuad, fPosAnimationTime
+                        float fRatio = (1.0f - item.m_fAnimationTime / item.m_fDelayTime);
+                        float fEasedRatio = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInQuad, fRatio
                              , 0.0f, 1.0f, 1.0f, 0.5f, 0.5f);
-                        item.transform.localPosition = item.m_vStartPos + (item.m_vEndPos - item.m_vStartPos) * fYPos;
+                        item.transform.localPosition = item.m_vStartPos + (item.m_vEndPos - item.m_vStartPos) * fEasedRatio;
                     }
                 }
             }
@@ -330,7 +329,6 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
 
     public void ItemDynamicRecreate()
     {
-        var rectReverseRect = m_contents.GetComponent<RectTransform>().rect;
         float fScreenHeight = ScreenInfo.GetInstance().screenHeight;
 
         for (int i = 0; i < m_lstItemData.Count; i++)
@@ -415,7 +413,7 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
         float fStartYPosition = 24.0f;
         float fYMargin = 10.0f;
 
-        float fContentWidth = m_contents.GetComponent<RectTransform>().sizeDelta.x;
+        float fContentWidth = m_contents.sizeDelta.x;
         float fLocalYPos = -fStartYPosition;
         float fTotalHeight = -fStartYPosition;
 
@@ -430,7 +428,7 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
 
         ResourceManager.GetInstance().LoadMinimapSprites(nCategory);
 
-        int numItems = 0;
+        int nItemCount = 0;
         for (int i = 0; i < nLevelCount; i++)
         {
             ScoreData data = PlayerInfo.GetInstance().GetScoreData(nCategory, i);
@@ -446,7 +444,7 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
                 && i == StageListPopup.GetInstance().playingLevelIndex;
             if(bPlayingLevel)
             {
-                m_nFocusLevelIndex = numItems;
+                m_nFocusLevelIndex = nItemCount;
             }
 
             LevelListItem itemControl = null;
@@ -462,10 +460,10 @@ public class LevelList : MonoBehaviour, IMsgAble, IUpdateAble
 
             fTotalHeight = fLocalYPos - fItemHeight;
             fLocalYPos = fTotalHeight - fYMargin;
-            numItems++;
+            nItemCount++;
         }
 
         fTotalHeight = fLocalYPos + fYMargin;
-        m_contents.GetComponent<RectTransform>().sizeDelta = new Vector2(fContentWidth, -(fTotalHeight - fStartYPosition));
+        m_contents.sizeDelta = new Vector2(fContentWidth, -(fTotalHeight - fStartYPosition));
     }
 }

@@ -110,8 +110,8 @@ public class PocketButtonContainer : MonoBehaviour
             m_lstText.Add(m_lstButtonText[nIndex].text);
             // Copied per iteration so each listener captures its own index rather than the counter
             // shared by the loop.
-            int nNow = nIndex;
-            m_lstButton[nIndex].onClick.AddListener(() => OnButtonClick(nNow));
+            int nButtonIndex = nIndex;
+            m_lstButton[nIndex].onClick.AddListener(() => OnButtonClick(nButtonIndex));
             ++nIndex;
         }
         m_fBaseItemSize = m_lstButtonImage[m_lstButtonImage.Count - 1].rectTransform.rect.width ;
@@ -373,11 +373,9 @@ public class PocketButtonContainer : MonoBehaviour
                 m_fAnimationTime += fDTime;
                 m_fAnimationTime = Mathf.Min(m_fAnimationTime, AnimationTime);
                 float t = m_fAnimationTime / AnimationTime;
-                float t2 = t;
                 // The eased t drives the TimeControl, background, child positions and alpha
                 // together.
                 t = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInOutCubic, t, 0, 1, 1, 0.5f, 0.5f);
-                t2 = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseOutQuint, t2, 0, 1, 1, 0.5f, 0.5f);
 
                 if (m_owner.m_timeControl != null && m_bCoupleControlIsOpen == false)
                 {
@@ -464,9 +462,7 @@ public class PocketButtonContainer : MonoBehaviour
                 m_fAnimationTime += fDTime;
                 m_fAnimationTime = Mathf.Min(m_fAnimationTime, AnimationTime);
                 float t = m_fAnimationTime / AnimationTime;
-                float t2 = t;
                 t = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInOutCubic, t, 0, 1, 1,0.5f, 0.5f);
-                t2 = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInQuint, t2, 0, 1, 1, 0.5f, 0.5f);
 
                 if (m_owner.m_timeControl != null && m_bOtherControlShowed == false)
                 {

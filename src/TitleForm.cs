@@ -31,19 +31,18 @@ public class TitleForm : MonoBehaviour, IBaseForm, IMsgAble, IUpdateAble
 			m_fDTime = 0.0f;
 			m_vBasePosition = m_titleForm.m_sprBackground.transform.localPosition;
 
-			float fWidthRatio = ScreenInfo.GetInstance().screenHeight / m_titleForm.m_sprBackground.sprite.rect.height;
-			m_fMovingSize = (m_titleForm.m_sprBackground.sprite.rect.width * fWidthRatio - ScreenInfo.GetInstance().screenWidth) * 0.9f;
+			float fScale = ScreenInfo.GetInstance().screenHeight / m_titleForm.m_sprBackground.sprite.rect.height;
+			m_fMovingSize = (m_titleForm.m_sprBackground.sprite.rect.width * fScale - ScreenInfo.GetInstance().screenWidth) * 0.9f;
 			if (m_fMovingSize < 0.0f)
 			{
-				float fHeightRatio = ScreenInfo.GetInstance().screenWidth / m_titleForm.m_sprBackground.sprite.rect.width;
-				fWidthRatio = fHeightRatio;
+				fScale = ScreenInfo.GetInstance().screenWidth / m_titleForm.m_sprBackground.sprite.rect.width;
 				m_fMovingSize = 0.0f;
 			}
 
 			m_fMinPos = m_vBasePosition.x - m_fMovingSize / 2.0f;
 			m_fMaxPos = m_vBasePosition.x + m_fMovingSize / 2.0f;
 
-			m_titleForm.m_sprBackground.transform.localScale = new Vector3(fWidthRatio, fWidthRatio, fWidthRatio);
+			m_titleForm.m_sprBackground.transform.localScale = new Vector3(fScale, fScale, fScale);
 			m_titleForm.m_sprBackground.transform.localPosition = new Vector3(m_fMaxPos, m_vBasePosition.y, m_vBasePosition.z);
 			m_fDTime = AnimationTime;
 		}
@@ -480,10 +479,10 @@ public class TitleForm : MonoBehaviour, IBaseForm, IMsgAble, IUpdateAble
 				}
 				else
 				{
-					float fValue = m_fDTimeParticle / ParticleFadeOutTime;
-					fValue = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInCubic, fValue, 0.0f, 1.0f, 1.0f, 0.5f, 0.5f);
+					float fRatio = m_fDTimeParticle / ParticleFadeOutTime;
+					fRatio = EasingFunction.GetInstance().GetPosition(EasingFunction.FunctionType.EaseInCubic, fRatio, 0.0f, 1.0f, 1.0f, 0.5f, 0.5f);
 
-					m_owner.m_renderParticle.material.SetColor("_TintColor", new Color(m_owner.m_originParticleColor.r, m_owner.m_originParticleColor.g, m_owner.m_originParticleColor.b, m_owner.m_originParticleColor.a * (1.0f - fValue)));
+					m_owner.m_renderParticle.material.SetColor("_TintColor", new Color(m_owner.m_originParticleColor.r, m_owner.m_originParticleColor.g, m_owner.m_originParticleColor.b, m_owner.m_originParticleColor.a * (1.0f - fRatio)));
 				}
 			}
 
