@@ -147,14 +147,14 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 
 		for (int i = 0; i < 500; i++)
 		{
-			int x = Random.Range(0, m_lstRandomTiletype.Count);
-			int y = Random.Range(0, m_lstRandomTiletype.Count);
+			int nIndex1 = Random.Range(0, m_lstRandomTiletype.Count);
+			int nIndex2 = Random.Range(0, m_lstRandomTiletype.Count);
 
-			if (x != y)
+			if (nIndex1 != nIndex2)
 			{
-				int t = m_lstRandomTiletype[x];
-				m_lstRandomTiletype[x] = m_lstRandomTiletype[y];
-				m_lstRandomTiletype[y] = t;
+				int t = m_lstRandomTiletype[nIndex1];
+				m_lstRandomTiletype[nIndex1] = m_lstRandomTiletype[nIndex2];
+				m_lstRandomTiletype[nIndex2] = t;
 			}
 		}
 
@@ -171,7 +171,7 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 			int nTileType = m_lstRandomTiletype[nIndex]; ++nIndex; if (nIndex >= m_lstRandomTiletype.Count) nIndex = 0;
 			for (int j = 0; j < 2; j++)
 			{
-				MahjongTile mjtTile = (MahjongTile)Instantiate(ResourceManager.GetInstance().m_mahjongTile);
+				MahjongTile mjtTile = Instantiate(ResourceManager.GetInstance().m_mahjongTile);
 				GameUtil.TransformSetParent(gameObject.transform, mjtTile.gameObject.transform);
 				m_lstTiles.Add(mjtTile);
 
@@ -197,7 +197,7 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 
 		for (int i = 0; i < m_boardData.m_tileDataArray.Length; i++)
 		{
-			MahjongTile mjtTile = (MahjongTile)Instantiate(ResourceManager.GetInstance().m_mahjongTile);
+			MahjongTile mjtTile = Instantiate(ResourceManager.GetInstance().m_mahjongTile);
 			GameUtil.TransformSetParent(gameObject.transform, mjtTile.gameObject.transform);
 			mjtTile.CreateFromFile(this, m_boardData.m_tileDataArray[i]);
 
@@ -357,21 +357,21 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 			return false;
 		
 		lstTotal.Clear();
-		for (int i = 0; i < (int)lstTiles.Count; i++)
+		for (int i = 0; i < lstTiles.Count; i++)
 			lstTotal.Add(lstTiles[i]);
 
-		for (int i = 0; i < (int)lstCompletionTiles.Count; i++)
+		for (int i = 0; i < lstCompletionTiles.Count; i++)
 			lstTotal.Add(lstCompletionTiles[i]);
 
 		SetNextBoardPosWithBoardPos(lstTiles);
-		int nTryConut = lstTiles.Count;
-		for (int i = 0; i < nTryConut; i++)
+		int nTryCount = lstTiles.Count;
+		for (int i = 0; i < nTryCount; i++)
 		{
 			int j, k;
 			
 			int nIndex1 = i;
 			
-			bool bFinded = true;
+			bool bFound = true;
 			int nFindCounter = 0;
 			while (true)
 			{
@@ -409,12 +409,12 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 				nFindCounter++;
 				if (nFindCounter >= 100)
 				{
-					bFinded = false;
+					bFound = false;
 					break;
 				}
 			}
 			
-			if (bFinded && nIndex1 != j && j >= 0 && j < lstTiles.Count)
+			if (bFound && nIndex1 != j && j >= 0 && j < lstTiles.Count)
 			{
 				BoardPos boardPos = new BoardPos(lstTiles[nIndex1].nextBoardPos);
 				lstTiles[nIndex1].nextBoardPos = lstTiles[j].nextBoardPos;
@@ -434,24 +434,24 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 			return false;
 
 		lstTotal.Clear();
-		for (int i = 0; i < (int)lstTiles.Count; i++)
+		for (int i = 0; i < lstTiles.Count; i++)
 			lstTotal.Add(lstTiles[i]);
 
-		for (int i = 0; i < (int)lstCompletionTiles.Count; i++)
+		for (int i = 0; i < lstCompletionTiles.Count; i++)
 			lstTotal.Add(lstCompletionTiles[i]);
 
 		// 본격적인 셔플 로직
 
 		SetNextBoardPosWithBoardPos(lstTiles);
-		int nTryConut = lstTiles.Count * 5 + 1;
-		for (int i = 0; i < nTryConut; i++)
+		int nTryCount = lstTiles.Count * 5 + 1;
+		for (int i = 0; i < nTryCount; i++)
 		{
 			int j, k;
 			
 			int nIndex1 = Random.Range(0, lstTiles.Count);
 
 
-			bool bFinded = true;
+			bool bFound = true;
 			int nFindCounter = 0;
 			while (true)
 			{
@@ -489,12 +489,12 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 				nFindCounter++;
 				if (nFindCounter >= 100)
 				{
-					bFinded = false;
+					bFound = false;
 					break;
 				}
 			}
 																						
-			if (bFinded)
+			if (bFound)
 			{
 				BoardPos boardPos = new BoardPos(lstTiles[nIndex1].nextBoardPos);
 				lstTiles[nIndex1].nextBoardPos = lstTiles[j].nextBoardPos;
@@ -519,13 +519,13 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 
 		for (int i = 0; i < lstTiles.Count; i++)
 		{
-			int x = Random.Range(0, lstTiles.Count);
-			int y = Random.Range(0, lstTiles.Count);
-			if (x != y)
+			int nIndex1 = Random.Range(0, lstTiles.Count);
+			int nIndex2 = Random.Range(0, lstTiles.Count);
+			if (nIndex1 != nIndex2)
 			{
-				BoardPos boardPos = new BoardPos(lstTiles[x].boardPos);
-				lstTiles[x].boardPos = lstTiles[y].boardPos;
-				lstTiles[y].boardPos = boardPos;
+				BoardPos boardPos = new BoardPos(lstTiles[nIndex1].boardPos);
+				lstTiles[nIndex1].boardPos = lstTiles[nIndex2].boardPos;
+				lstTiles[nIndex2].boardPos = boardPos;
 			}
 		}
 
@@ -536,7 +536,7 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 		{
 			if (ShuffleTilesSubSimple(lstTiles, lstCompletionTiles, bSolveEnable) == false)
 			{
-				for (int i = 0; i < (int)lstCompletionTiles.Count; i++)
+				for (int i = 0; i < lstCompletionTiles.Count; i++)
 					lstTiles.Add(lstCompletionTiles[i]);
 				lstCompletionTiles.Clear();
 
@@ -559,7 +559,7 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 		SortTilesByBoardPos(lstCompletionTiles);
 
 		lstTiles.Clear();
-		for (int i = 0; i < (int)lstCompletionTiles.Count; i++)
+		for (int i = 0; i < lstCompletionTiles.Count; i++)
 			lstTiles.Add(lstCompletionTiles[i]);
 
 		return true;
@@ -602,14 +602,14 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 			// 힌트 Shuffle
 			for (int i = 0; i < 100; i++)
 			{
-				int x = Random.Range(0, lstMatchingTiles.Count);
-				int y = Random.Range(0, lstMatchingTiles.Count);
+				int nIndex1 = Random.Range(0, lstMatchingTiles.Count);
+				int nIndex2 = Random.Range(0, lstMatchingTiles.Count);
 
-				if (x != y)
+				if (nIndex1 != nIndex2)
 				{
-					MahjongTile t = lstMatchingTiles[x];
-					lstMatchingTiles[x] = lstMatchingTiles[y];
-					lstMatchingTiles[y] = t;
+					MahjongTile t = lstMatchingTiles[nIndex1];
+					lstMatchingTiles[nIndex1] = lstMatchingTiles[nIndex2];
+					lstMatchingTiles[nIndex2] = t;
 				}
 			}
 		}
@@ -700,18 +700,18 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 
 		SortTilesByBoardPos(lstTest);
 
-		for (i = 0; i < (int)lstTest.Count; i++)
+		for (i = 0; i < lstTest.Count; i++)
 			lstTest[i].testOpen = false;
 
 		while (true)
 		{
-			int nOpend = GetOpenedTileCount(lstTest);
-			if (nOpend == 0)
+			int nOpened = GetOpenedTileCount(lstTest);
+			if (nOpened == 0)
 				return true;
-			else if (nOpend == 1)
+			else if (nOpened == 1)
 				return false;
 
-			for (i = (int)lstTest.Count - 1; i >= 0; i--)
+			for (i = lstTest.Count - 1; i >= 0; i--)
 			{
 				if (lstTest[i].testOpen)
 				{
@@ -732,8 +732,8 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 
 	private static bool IsOpenTile(MahjongTile tile, List<MahjongTile> lstTiles)
 	{
-		bool bOpendLeft  = true;
-		bool bOpendRight = true;
+		bool bOpenLeft  = true;
+		bool bOpenRight = true;
 
 		for (int i = 0; i < lstTiles.Count; i++)
 		{
@@ -751,24 +751,24 @@ public class GameBoard : MonoBehaviour, IUpdateAble
 			{
 				if (lstTiles[i].boardPos.x == tile.boardPos.x - 2)
 				{
-					bOpendLeft = false;
+					bOpenLeft = false;
 				}
 				else if (lstTiles[i].boardPos.x == tile.boardPos.x + 2)
 				{
-					bOpendRight = false;
+					bOpenRight = false;
 				}
 				else
 				{
-					bOpendLeft  = false;
-					bOpendRight = false;
+					bOpenLeft  = false;
+					bOpenRight = false;
 				}
 
-				if (bOpendLeft == false && bOpendRight == false)
+				if (bOpenLeft == false && bOpenRight == false)
 					break;
 			}
 		}
 
-		tile.testOpen = (bOpendLeft || bOpendRight);
+		tile.testOpen = (bOpenLeft || bOpenRight);
 		return tile.testOpen;
 	}
 

@@ -202,7 +202,7 @@ public class GameMediator : IMsgAble, IUpdateAble
                 case MsgID.System_ResumeApplication:
                     if (MahjongTile.m_lstMatchingTile.Count == 0)
                     {
-                        PausePopup form = (PausePopup)GameObject.Instantiate<PausePopup>(
+                        PausePopup form = GameObject.Instantiate<PausePopup>(
                             ResourceManager.GetInstance().m_pausePopup);
                         FormManager.GetInstance().PushFormBack(form);
                     }
@@ -221,14 +221,14 @@ public class GameMediator : IMsgAble, IUpdateAble
                                         break;
                                     case 1:
                                         {
-                                            OptionPopup form = (OptionPopup)GameObject.Instantiate<OptionPopup>(
+                                            OptionPopup form = GameObject.Instantiate<OptionPopup>(
                                                             ResourceManager.GetInstance().m_optionPopup);
                                             FormManager.GetInstance().PushFormBack(form);
                                         }
                                         break;
                                     case 2:
                                         {
-                                            HelpPopup form = (HelpPopup)GameObject.Instantiate<HelpPopup>(
+                                            HelpPopup form = GameObject.Instantiate<HelpPopup>(
                                                             ResourceManager.GetInstance().m_helpPopup);
                                             FormManager.GetInstance().PushFormBack(form);
                                         }
@@ -375,13 +375,13 @@ public class GameMediator : IMsgAble, IUpdateAble
 
             if (GameOption.GetInstance().useAutoReshuffle)
             {
-                notifyText = (NotifyText)GameObject.Instantiate<NotifyText>(ResourceManager.GetInstance().m_simpleNoMoveMove);
+                notifyText = GameObject.Instantiate<NotifyText>(ResourceManager.GetInstance().m_simpleNoMoveMove);
 
                 GameUtil.TransformSetParent(m_owner.m_gameForm.transform, notifyText.transform);
             }
             else
             {
-                NoMoreMovePopup form = (NoMoreMovePopup)GameObject.Instantiate<NoMoreMovePopup>(
+                NoMoreMovePopup form = GameObject.Instantiate<NoMoreMovePopup>(
                             ResourceManager.GetInstance().m_noMoreMovePopup);
 
                 FormManager.GetInstance().PushFormBack(form);
@@ -512,7 +512,7 @@ public class GameMediator : IMsgAble, IUpdateAble
                     m_nStep++;
                     GameMediator.RemoveSaveFile();
 
-                    ResultPopup popup = (ResultPopup)GameObject.Instantiate<ResultPopup>(
+                    ResultPopup popup = GameObject.Instantiate<ResultPopup>(
                         ResourceManager.GetInstance().m_resultPopup);
                     FormManager.GetInstance().PushFormBack(popup);
                     popup.SendMessage("SetResultData", m_owner.m_gameBoard.boardData);
@@ -575,7 +575,7 @@ public class GameMediator : IMsgAble, IUpdateAble
             // title 으로 넘어가거나 main menu....
 
             FormManager.GetInstance().PushFormBack(
-                (TitleForm)GameObject.Instantiate<TitleForm>(
+                GameObject.Instantiate<TitleForm>(
                             ResourceManager.GetInstance().m_titleForm));
 
             FormManager.GetInstance().SetFormMessageAcceptable(m_owner.m_gameForm, false);
@@ -654,28 +654,28 @@ public class GameMediator : IMsgAble, IUpdateAble
 
         m_fsm = new Fsm<GameMediator>(this);
 
-        m_backgroundManager = (BackgroundManager)GameObject.Instantiate<BackgroundManager>(
+        m_backgroundManager = GameObject.Instantiate<BackgroundManager>(
                                 ResourceManager.GetInstance().m_backgroundManager);
         GameUtil.TransformSetParent(m_gameForm.gameObject.transform, m_backgroundManager.gameObject.transform);
 
-        m_gameBoard = (GameBoard)GameObject.Instantiate<GameBoard>(
+        m_gameBoard = GameObject.Instantiate<GameBoard>(
                                 ResourceManager.GetInstance().m_gameBoard);
         GameUtil.TransformSetParent(m_gameForm.gameObject.transform, m_gameBoard.gameObject.transform);
         m_gameBoard.m_game = this;
         
-        m_timeControl = (TimeControl)GameObject.Instantiate<TimeControl>(
+        m_timeControl = GameObject.Instantiate<TimeControl>(
                                         ResourceManager.GetInstance().m_timeControl);
         GameUtil.TransformSetParent(m_gameForm.transform, m_timeControl.transform);
         m_timeControl.transform.localPosition = new Vector3(0f, ScreenInfo.GetInstance().screenHalfHeight - 12f, 0f);
 
-        m_gameMenu = (PocketButtonContainer)GameObject.Instantiate<PocketButtonContainer>(
+        m_gameMenu = GameObject.Instantiate<PocketButtonContainer>(
                                             ResourceManager.GetInstance().m_gameMenuButtonGroup);
         GameUtil.TransformSetParent(m_gameForm.transform, m_gameMenu.transform);
         m_gameMenu.transform.localPosition =
             new Vector3(-ScreenInfo.GetInstance().screenHalfWidth,
                                 ScreenInfo.GetInstance().screenHalfHeight, m_gameMenu.transform.localPosition.z);
 
-        m_controlMenu = (PocketButtonContainer)GameObject.Instantiate<PocketButtonContainer>(
+        m_controlMenu = GameObject.Instantiate<PocketButtonContainer>(
                                                 ResourceManager.GetInstance().m_controlMenuButtonGroup);
         GameUtil.TransformSetParent(m_gameForm.transform, m_controlMenu.transform);
         m_controlMenu.transform.localPosition =
@@ -690,20 +690,20 @@ public class GameMediator : IMsgAble, IUpdateAble
         m_gameMenu.m_bInteractable = false;
         m_controlMenu.m_bInteractable = false;
 
-        m_starGageControl = (StarGageControl)GameObject.Instantiate<StarGageControl>(
+        m_starGageControl = GameObject.Instantiate<StarGageControl>(
                                     ResourceManager.GetInstance().m_starGageControl);
         GameUtil.TransformSetParent(m_gameForm.transform, m_starGageControl.transform);
         m_starGageControl.transform.localPosition =
             new Vector3(0f, -ScreenInfo.GetInstance().screenHalfHeight + 42f, 0f);
 
-        m_matchPairControl = (MatchPairControl)GameObject.Instantiate<MatchPairControl>(
+        m_matchPairControl = GameObject.Instantiate<MatchPairControl>(
                                         ResourceManager.GetInstance().m_matchPairControl);
         GameUtil.TransformSetParent(m_gameForm.transform, m_matchPairControl.transform);
         m_matchPairControl.transform.localPosition =
             new Vector3(ScreenInfo.GetInstance().screenHalfWidth - 60f, -ScreenInfo.GetInstance().screenHalfHeight, 0f);
 
 
-        m_btnToggleHighlight = (Toggle)GameObject.Instantiate<Toggle>(
+        m_btnToggleHighlight = GameObject.Instantiate<Toggle>(
                                         ResourceManager.GetInstance().m_btnToggleHighlight);
 
         GameUtil.TransformSetParent(m_gameForm.transform, m_btnToggleHighlight.transform);
@@ -712,7 +712,7 @@ public class GameMediator : IMsgAble, IUpdateAble
                         -ScreenInfo.GetInstance().screenHalfHeight,
                         0f);
 
-        m_btnToggleHighlight.onValueChanged.AddListener((bool a) =>
+        m_btnToggleHighlight.onValueChanged.AddListener((bool bIsOn) =>
         {
             OnToggleHighlight(m_btnToggleHighlight);
         });
@@ -998,7 +998,7 @@ public class GameMediator : IMsgAble, IUpdateAble
   
     void ShowStageListPopup()
     {
-        StageListPopup popup =  (StageListPopup)GameObject.Instantiate<StageListPopup>(
+        StageListPopup popup =  GameObject.Instantiate<StageListPopup>(
                         ResourceManager.GetInstance().m_stageListPopup);
         popup.SetPlayingCategory(GameDB.GetInstance().playingCategory, GameDB.GetInstance().playingLevel);
         FormManager.GetInstance().PushFormBack(popup);
