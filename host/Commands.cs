@@ -239,8 +239,9 @@ public class Commands
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "  {0} color {1:0.00} {2:0.00} {3:0.00} {4:0.00} at {5:0} {6:0}\n",
 					renderer.sprite != null ? renderer.sprite.name : "-", c.r, c.g, c.b, c.a, pos.x / unit.x, pos.y / unit.y));
 			}
-			if (board.m_lstTiles.Count > 0 && board.m_lstTiles[0].GetComponent<SpriteRenderer>().sprite != null)
-				sb.Append("tile art: " + Art(board.m_lstTiles[0].GetComponent<SpriteRenderer>().sprite.texture) + "\n");
+			Sprite art = board.m_lstTiles.Count > 0 ? board.m_lstTiles[0].GetComponent<SpriteRenderer>().sprite : null;
+			if (art != null)
+				sb.Append("tile art: " + Art(art.texture) + "\n");
 		}
 		if (gameForm != null)
 			ShowGameParts(sb, gameForm);
